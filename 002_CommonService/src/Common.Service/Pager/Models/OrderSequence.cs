@@ -1,0 +1,8 @@
+namespace Common.Service.Pager.Models
+{
+    public enum OrderSequence
+    {
+        ASC,
+        DESC
+    }
+}

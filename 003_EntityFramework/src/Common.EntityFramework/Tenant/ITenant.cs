@@ -1,0 +1,6 @@
+namespace Common.EntityFramework.Tenant;
+
+public interface ITenant
+{
+    public string Tenant_Id { get; set; }
+}

@@ -1,0 +1,26 @@
+namespace WELBEZO.Map.Models.Configs
+{
+    using WELBEZO.Map.Enums;
+    using System;
+    using System.Drawing;
+    public class Stock
+    {
+        public string? Name { get; set; }
+        public Point Point { get; set; }
+        public Size Size { get; set; }
+        public ShapeType ShapeType { get; set; }
+        public int BorderWidth { get; set; }
+        public int BorderColorArgb { get; set; }
+        public int CodeColorArgb { get; set; }
+        public string? CodeFontString { get; set; }
+        public string? Code { get; set; }
+        public int TextColorArgb { get; set; }
+        public string? TextFontString { get; set; }
+        public string? Text { get; set; }
+        public string? StockArea { get; set; }
+        public StockState StockState { get; set; }
+        public DateTime? StockStateTime { get; set; }
+        public string? StockMaterial { get; set; }
+        public bool Visible { get; set; }
+    }
+}
