@@ -341,7 +341,7 @@ namespace Common.OpenCv
         public static Mat MergeRoi(Mat frame1, List<Roi> rois)
         {
             Mat frame2 = frame1.Clone();
-            Mat black = new(frame2.Size(), frame2.Type(), Scalar.Zero);
+            Mat black = new(frame2.Size(), frame2.Type(), Scalar.All(0));
 
             var list = rois.Where(e => e.IsSelect).ToList();
             if (list.Count > 0)

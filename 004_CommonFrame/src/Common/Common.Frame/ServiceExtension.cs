@@ -1,5 +1,6 @@
 using Common.Frame.Contexts;
 using Common.Frame.Enums;
+using Common.Frame.Mappers;
 using Common.Frame.Services.Account;
 using Common.Frame.Services.Frame;
 using Common.Utility.Helper;
@@ -45,6 +46,7 @@ public static class ServiceExtension
             options.AddInterceptors(serviceOptions.Interceptors);
         });
         services.AddEFRepository(ServiceLifetime.Scoped);
+        services.AddAutoMapper(typeof(MapperProfile));
 
         #region Service
         var provider = services.BuildServiceProvider();

@@ -21,7 +21,7 @@ namespace Common.Service.Pager.Helper
 
             string whereSql = ParserWheres(wheres);
 
-            query = $@"SELECT * FROM ({query}) {whereSql}";
+            query = $@"SELECT * FROM ({query}) AS t {whereSql}";
 
             return query;
         }
@@ -106,7 +106,7 @@ namespace Common.Service.Pager.Helper
 
             string orderSql = ParserOrders(orders);
 
-            query = $@"SELECT * FROM ({query}) {orderSql}";
+            query = $@"SELECT * FROM ({query}) AS t {orderSql}";
 
             return query;
         }

@@ -8,7 +8,6 @@ using Common.Service.Entities;
 using Common.Service.Pager;
 using Common.Service.Pager.Models;
 using Common.Utility.Extension;
-using Common.Utility.Filter;
 using Microsoft.EntityFrameworkCore;
 using System;
 using System.Collections;
@@ -17,7 +16,6 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Security.Cryptography.X509Certificates;
 using System.Threading.Tasks;
-using static Common.Utility.Excel.ExcelHelper;
 
 namespace Common.Service.Service
 {

@@ -1,3 +1,4 @@
+using WELBEZO.Map.Controls;
 using System.ComponentModel;
 
 namespace WELBEZO.Map.Property;

@@ -1,0 +1,11 @@
+namespace Common.Frame.Enums
+{
+    /// <summary> 数据库类型 </summary>
+    public enum DatabaseType
+    {
+        SqlServer,
+        MySql,
+        PostgreSql,
+        SQLite
+    }
+}
