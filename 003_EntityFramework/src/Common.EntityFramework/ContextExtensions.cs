@@ -135,7 +135,6 @@ namespace Common.EntityFramework
             }
             else
             {
-                entityEntry.State = EntityState.Modified;
                 foreach (var expression in propertyExpressions)
                 {
                     entityEntry.Property(expression).IsModified = true;

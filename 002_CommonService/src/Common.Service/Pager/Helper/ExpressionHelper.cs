@@ -202,7 +202,7 @@ namespace Common.Service.Pager.Helper
 
                 if (order.Sequence == OrderSequence.ASC)
                 {
-                    if (typeof(IOrderedQueryable<T>).IsAssignableFrom(query.Expression.Type))
+                    if (query.Expression.NodeType == ExpressionType.Call && typeof(IOrderedQueryable<T>).IsAssignableFrom(query.Expression.Type))
                     {
                         query = (query as IOrderedQueryable<T>).ThenBy(expression);
                     }
@@ -213,7 +213,7 @@ namespace Common.Service.Pager.Helper
                 }
                 else
                 {
-                    if (typeof(IOrderedQueryable<T>).IsAssignableFrom(query.Expression.Type))
+                    if (query.Expression.NodeType == ExpressionType.Call && typeof(IOrderedQueryable<T>).IsAssignableFrom(query.Expression.Type))
                     {
                         query = (query as IOrderedQueryable<T>).ThenByDescending(expression);
                     }

@@ -1,0 +1,36 @@
+using Common.Frame;
+using Common.Frame.Enums;
+using Microsoft.Extensions.DependencyInjection;
+using Xunit;
+
+namespace Back.Tests.Frame;
+
+/// <summary>
+/// Tests that reset the PostgreSQL database share this collection, so they never run in parallel.
+/// The connection string comes from FRAME_TEST_CONNECTION, with a localhost default.
+/// </summary>
+[CollectionDefinition(Name)]
+public class FrameDatabase
+{
+    public const string Name = "FrameDatabase";
+
+    public static readonly string ConnectionString = Environment.GetEnvironmentVariable("FRAME_TEST_CONNECTION")
+        ?? "Host=localhost;Port=5432;Database=frame_test;Username=postgres;Password=postgres";
+
+    /// <summary> Recreates and seeds the schema, then returns the provider. </summary>
+    public static ServiceProvider Reset()
+    {
+        var services = new ServiceCollection();
+        services.AddFrameService(o =>
+        {
+            o.DatabaseType = DatabaseType.PostgreSql;
+            o.ConnectionString = ConnectionString;
+        });
+        services.ResetFrameData();
+        return services.BuildServiceProvider();
+    }
+
+    /// <summary> Resolves T in a new scope (a new FrameContext). </summary>
+    public static T Get<T>(IServiceProvider provider) where T : notnull
+        => provider.CreateScope().ServiceProvider.GetRequiredService<T>();
+}
