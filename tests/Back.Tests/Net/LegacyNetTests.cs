@@ -1,0 +1,163 @@
+using System.IO.Ports;
+using System.Net;
+using System.Net.Sockets;
+using Common.Net.Legacy.Com;
+using Common.Net.Legacy.Extensions;
+using Common.Net.Legacy.Tcp;
+using Common.Net.Legacy.Udp;
+using Xunit;
+using static Back.Tests.Net.NetHelper;
+using TcpClient = Common.Net.Legacy.Tcp.TcpClient;
+using UdpClient = Common.Net.Legacy.Udp.UdpClient;
+
+namespace Back.Tests.Net;
+
+public class LegacyNetTests
+{
+    [Fact]
+    public async Task TcpServer_AcceptsReceivesAndStopDisconnectsClients()
+    {
+        var endPoint = FreeEndPoint();
+        using var server = new TcpServer { LocalIP = endPoint };
+        var started = Signal<bool>();
+        var stopped = Signal<bool>();
+        var received = Signal<byte[]>();
+        server.Started += s => started.TrySetResult(true);
+        server.Stopped += s => stopped.TrySetResult(true);
+        server.Accepted += (s, c) => c.Received += (cc, data) => received.TrySetResult(data);
+        server.StartAndAccept();
+        await started.Task.WaitAsync(Wait);
+
+        var client = new TcpClient { RemoteIP = endPoint };
+        var disconnected = Signal<bool>();
+        client.Disconnected += c => disconnected.TrySetResult(true);
+        client.ConnectAndReceive();
+        client.Send(Bytes("hello"));
+        Assert.Equal("hello", Text(await received.Task.WaitAsync(Wait)));
+        Assert.Single(server.Clients);
+
+        server.Stop();
+        await stopped.Task.WaitAsync(Wait);
+        await disconnected.Task.WaitAsync(Wait);
+        Assert.False(server.IsStarted);
+    }
+
+    [Fact]
+    public void TcpClient_ConnectSendReceiveAndDisconnect()
+    {
+        var endPoint = FreeEndPoint();
+        using var server = new TcpServer { LocalIP = endPoint };
+        server.Accepted += (s, c) => c.Received += (cc, data) => { if (data.Length > 0) cc.Send(data); };
+        server.StartAndAccept();
+        var client = new TcpClient { RemoteIP = endPoint };
+        var events = new List<string>();
+        client.Connected += c => events.Add("connected");
+        client.Sent += (c, data) => events.Add("sent " + Text(data));
+        client.Received += (c, data) => events.Add("received " + Text(data));
+        client.Disconnected += c => events.Add("disconnected");
+
+        client.Connect();
+        Assert.True(client.IsConnected);
+        Assert.Equal("ping", Text(client.SendAndReceive(Bytes("ping"))));
+        client.Send(Bytes("abc"));
+        Assert.Equal("abc", Text(client.Receive(64)));
+        client.Disconnect();
+
+        Assert.False(client.IsConnected);
+        Assert.Equal(new[] { "connected", "sent ping", "received ping", "sent abc", "received abc", "disconnected" }, events);
+    }
+
+    [Fact]
+    public async Task TcpClient_RefusedNotConnectedAndPeerClosed()
+    {
+        var refused = new TcpClient { RemoteIP = FreeEndPoint() };
+        Assert.Throws<SocketException>(() => refused.Connect());
+        Assert.False(refused.IsConnected);
+        Assert.Null(new TcpClient().Receive(16));
+
+        var endPoint = FreeEndPoint();
+        var accepted = Signal<TcpClient>();
+        using var server = new TcpServer { LocalIP = endPoint };
+        server.Accepted += (s, c) => accepted.TrySetResult(c);
+        server.StartAndAccept();
+        var client = new TcpClient { RemoteIP = endPoint };
+        var disconnected = Signal<bool>();
+        client.Disconnected += c => disconnected.TrySetResult(true);
+        client.ConnectAndReceive();
+        (await accepted.Task.WaitAsync(Wait)).Disconnect();
+        Assert.True(await disconnected.Task.WaitAsync(Wait));
+    }
+
+    [Fact]
+    public async Task UdpClient_BindsSendsAndReportsTheSender()
+    {
+        var endPoint = FreeEndPoint();
+        using var echo = new UdpClient { LocalIP = endPoint };
+        var sender = Signal<EndPoint>();
+        echo.Received += (u, remote, data) => { if (data.Length > 0) { sender.TrySetResult(remote); u.Send(data, remote); } };
+        echo.ConnectAndReceive();
+
+        var client = new UdpClient { LocalIP = new IPEndPoint(IPAddress.Loopback, 0) };
+        var events = new List<string>();
+        client.Connected += u => events.Add("connected");
+        client.Sent += (u, remote, data) => events.Add($"sent {Text(data)} to {remote}");
+        client.Disconnected += u => events.Add("disconnected");
+        client.Connect();
+        Assert.Equal("ping", Text(client.SendAndReceive(Bytes("ping"), endPoint)));
+        Assert.Equal(client.Client.LocalEndPoint, await sender.Task.WaitAsync(Wait));
+        client.Send(Bytes("abc"), endPoint);
+        Assert.Equal("abc", Text(client.Receive(64)));
+        client.Disconnect();
+        Assert.False(client.IsConnected);
+        Assert.Equal(new[] { "connected", $"sent ping to {endPoint}", $"sent abc to {endPoint}", "disconnected" }, events);
+    }
+
+    [Fact]
+    public async Task ComClient_ConnectsSendsReceivesAndDisconnects()
+    {
+        var (port, device, socat) = SerialPair();
+        using var _ = socat;
+        using var peer = new SerialPort(device) { ReadTimeout = 5000 };
+        peer.Open();
+        var client = new ComClient { PortName = port, ReadTimeout = 5000 };
+        var events = new List<string>();
+        client.Connected += c => events.Add("connected");
+        client.Sent += (c, data) => events.Add("sent " + Text(data));
+        client.Received += (c, data) => events.Add("received " + Text(data));
+        client.Disconnected += c => events.Add("disconnected");
+
+        client.Connect();
+        client.Send(Bytes("hello"));
+        var buffer = new byte[64];
+        Assert.Equal("hello", Text(buffer[..peer.BaseStream.Read(buffer)]));
+        peer.Write("world");
+        Assert.Equal("world", Text(client.Receive(64)));
+        var answer = Task.Run(() => { peer.BaseStream.Read(buffer); peer.Write("pong"); });
+        Assert.Equal("pong", Text(client.SendAndReceive(Bytes("ping"))));
+        await answer;
+        client.Disconnect();
+        Assert.False(client.IsConnected);
+        Assert.Equal(new[] { "connected", "sent hello", "received world", "sent ping", "received pong", "disconnected" }, events);
+
+        var reader = new ComClient { PortName = port, ReadTimeout = 5000 };
+        var received = Signal<byte[]>();
+        reader.Received += (c, data) => received.TrySetResult(data);
+        reader.ConnectAndReceive();
+        peer.Write("loop");
+        Assert.Equal("loop", Text(await received.Task.WaitAsync(Wait)));
+        reader.Disconnect();
+    }
+
+    [Fact]
+    public void SafeClose_IgnoresNullAndClosedObjects()
+    {
+        ((Socket)null).SafeClose();
+        ((SerialPort)null).SafeClose();
+        var socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+        socket.SafeClose();
+        socket.SafeClose();
+        var serialPort = new SerialPort("/dev/null-port");
+        serialPort.SafeClose();
+        serialPort.SafeClose();
+    }
+}
