@@ -251,9 +251,7 @@ namespace WELBEZO.Map
                 int width = (int)Math.Max(6, Math.Ceiling(6 * d.Scaling)), half = width / 2;
                 foreach (Point p in new[] { s, e })
                 {
-                    Rectangle r = new Rectangle(p.X - half, p.Y - half, width, width);
-                    g.FillRectangle(new SolidBrush(Color.Black), r);
-                    g.DrawRectangle(new Pen(Color.Black), r);
+                    g.FillRectangle(new SolidBrush(Color.Black), new Rectangle(p.X - half, p.Y - half, width, width));
                 }
             }
         }
