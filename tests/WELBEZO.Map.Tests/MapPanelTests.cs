@@ -103,6 +103,21 @@ namespace WELBEZO.Map.Tests
         }
 
         [Fact]
+        public void Paint_DrawsNoBorderForBorderWidthZero()
+        {
+            var panel = new TestPanel { MapBackColor = Color.Honeydew };
+            panel.Add(new Node { Point = new Point(60, 60), Size = new Size(40, 40), BackColor = Color.Red, BorderWidth = 0 });
+            panel.Add(new Stock { Point = new Point(200, 60), Size = new Size(40, 40), BorderWidth = 0 });
+
+            using (var bitmap = panel.Draw())
+            {
+                AssertColor(Color.Honeydew, bitmap, 80, 60);
+                AssertColor(Color.Honeydew, bitmap, 220, 60);
+                Assert.All(Enumerable.Range(182, 36), x => AssertColor(Color.White, bitmap, x, x - 140));
+            }
+        }
+
+        [Fact]
         public void Click_SelectsTheElementUnderItAndRaisesItsClick()
         {
             var panel = new TestPanel();
@@ -252,6 +267,13 @@ namespace WELBEZO.Map.Tests
             new LineProperty(line).Length = 100;
             Assert.Equal(new Point(110, 20), end.Point);
             Assert.Equal(100, line.Length);
+
+            var west = NewNode(140, 100, Color.Red);
+            new Line(NewNode(200, 100, Color.Red), west).Length = 100;
+            Assert.Equal(new Point(100, 100), west.Point);
+            var south = NewNode(50, 90, Color.Red);
+            new Line(NewNode(50, 50, Color.Red), south).Length = 20;
+            Assert.Equal(new Point(50, 70), south.Point);
         }
     }
 }

@@ -539,17 +539,20 @@ namespace WELBEZO.Map
                 if (this.ShapeType == ShapeType.Circle)
                 {
                     g.FillEllipse(new SolidBrush(this.Visible ? backColor : Color.Silver), r);
-                    g.DrawEllipse(pen, r);
+                    if (borderWidth > 0) { g.DrawEllipse(pen, r); }
                 }
                 else if (this.ShapeType == ShapeType.Rectangle)
                 {
                     g.FillRectangle(new SolidBrush(this.Visible ? backColor : Color.Silver), r);
-                    g.DrawRectangle(pen, r);
+                    if (borderWidth > 0) { g.DrawRectangle(pen, r); }
                 }
                 //划线
                 pen.DashPattern = new float[] { 4, 4 };
-                g.DrawLine(pen, r.X, r.Y, r.X + r.Width, r.Y + r.Height);
-                g.DrawLine(pen, r.X + r.Width, r.Y, r.X, r.Y + r.Height);
+                if (borderWidth > 0)
+                {
+                    g.DrawLine(pen, r.X, r.Y, r.X + r.Width, r.Y + r.Height);
+                    g.DrawLine(pen, r.X + r.Width, r.Y, r.X, r.Y + r.Height);
+                }
                 //显示文字
                 SizeF ts = new SizeF();
                 if (!string.IsNullOrEmpty(this.Text))

@@ -14,8 +14,8 @@ public static class Calc
     {
         Point point = new();
         double a = angle * Math.PI / 180.0;
-        point.X = p.X + (int)Math.Ceiling(distance * Math.Cos(a));
-        point.Y = p.Y + (int)Math.Ceiling(distance * Math.Sin(a));
+        point.X = p.X + (int)Math.Round(distance * Math.Cos(a));
+        point.Y = p.Y + (int)Math.Round(distance * Math.Sin(a));
         return point;
     }
 
@@ -58,7 +58,7 @@ public static class Calc
 
         if (angle < 0)
             angle += 360;
-        else if (angle > 359)
+        else if (angle >= 360)
             angle -= 360;
 
         return angle;
@@ -73,6 +73,8 @@ public static class Calc
         newAngle += offsetAngle;
         if (newAngle < 0)
             newAngle += 360;
+        else if (newAngle >= 360)
+            newAngle -= 360;
 
         return newAngle;
     }
@@ -86,7 +88,7 @@ public static class Calc
 
         if (newAngle < 0)
             newAngle += 360;
-        else if (newAngle > 359)
+        else if (newAngle >= 360)
             newAngle -= 360;
 
         return newAngle;

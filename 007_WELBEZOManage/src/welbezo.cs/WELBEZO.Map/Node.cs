@@ -500,12 +500,12 @@ namespace WELBEZO.Map
                 if (this.ShapeType == ShapeType.Circle)
                 {
                     g.FillEllipse(new SolidBrush(this.Visible ? this.BackColor : Color.Silver), r);
-                    g.DrawEllipse(pen, r);
+                    if (borderWidth > 0) { g.DrawEllipse(pen, r); }
                 }
                 else if (this.ShapeType == ShapeType.Rectangle)
                 {
                     g.FillRectangle(new SolidBrush(this.Visible ? this.BackColor : Color.Silver), r);
-                    g.DrawRectangle(pen, r);
+                    if (borderWidth > 0) { g.DrawRectangle(pen, r); }
                 }
                 //显示文字
                 SizeF ts = new SizeF();
