@@ -13,7 +13,7 @@ using OpenCvSharp;
 
 switch (args.FirstOrDefault())
 {
-    case "net" when args.Length > 1:
+    case "net" when args.Length > 2 && string.Join(' ', args.Skip(2)) != "":
         Net(int.Parse(args[1]), string.Join(' ', args.Skip(2)));
         return 0;
     case "cv" when args.Length > 2:
@@ -27,25 +27,37 @@ switch (args.FirstOrDefault())
         return 1;
 }
 
-// 回显服务：TCP 与 UDP 各发送一次并打印回复
+// 回显服务：TCP 与 UDP 各发送一次并打印回复，再经 Common.Net.Legacy 各发送一次
 static void Net(int port, string text)
 {
     var endPoint = new IPEndPoint(IPAddress.Loopback, port);
+    var bytes = Encoding.UTF8.GetBytes(text);
     using var server = new TcpServer { LocalIP = endPoint };
     server.Accepted += (s, client) => client.Received += (c, data) => { if (data.Length > 0) c.Send(data); };
     server.StartAndAccept();
-    using (var client = new TcpClient { RemoteIP = endPoint })
-    {
-        client.Connect();
-        Console.WriteLine($"tcp: {Encoding.UTF8.GetString(client.SendAndReceive(Encoding.UTF8.GetBytes(text)))}");
-    }
-    server.Stop();
-
     using var echo = new UdpClient { LocalIP = endPoint };
     echo.Received += (u, remote, data) => { if (data.Length > 0) u.Send(data, remote); };
     echo.ConnectAndReceive();
-    using var sender = new UdpClient { LocalIP = new IPEndPoint(IPAddress.Loopback, 0) };
-    Console.WriteLine($"udp: {Encoding.UTF8.GetString(sender.SendAndReceive(Encoding.UTF8.GetBytes(text), endPoint))}");
+
+    using (var client = new TcpClient { RemoteIP = endPoint })
+    {
+        client.Connect();
+        Console.WriteLine($"tcp: {Encoding.UTF8.GetString(client.SendAndReceive(bytes))}");
+    }
+    using (var sender = new UdpClient { LocalIP = new IPEndPoint(IPAddress.Loopback, 0) })
+    {
+        Console.WriteLine($"udp: {Encoding.UTF8.GetString(sender.SendAndReceive(bytes, endPoint))}");
+    }
+    using (var client = new Common.Net.Legacy.Tcp.TcpClient { RemoteIP = endPoint })
+    {
+        client.Connect();
+        Console.WriteLine($"legacy tcp: {Encoding.UTF8.GetString(client.SendAndReceive(bytes))}");
+    }
+    using (var sender = new Common.Net.Legacy.Udp.UdpClient { LocalIP = new IPEndPoint(IPAddress.Loopback, 0) })
+    {
+        Console.WriteLine($"legacy udp: {Encoding.UTF8.GetString(sender.SendAndReceive(bytes, endPoint))}");
+    }
+    server.Stop();
     echo.Disconnect();
 }
 

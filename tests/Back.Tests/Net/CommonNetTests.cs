@@ -30,8 +30,9 @@ public class CommonNetTests
         var started = Signal<bool>();
         var stopped = Signal<bool>();
         var received = Signal<byte[]>();
+        int stops = 0;
         server.Started += s => started.TrySetResult(true);
-        server.Stopped += s => stopped.TrySetResult(true);
+        server.Stopped += s => { Interlocked.Increment(ref stops); stopped.TrySetResult(true); };
         server.Accepted += (s, c) => c.Received += (cc, data) => received.TrySetResult(data);
         server.StartAndAccept();
         await started.Task.WaitAsync(Wait);
@@ -48,6 +49,8 @@ public class CommonNetTests
         await stopped.Task.WaitAsync(Wait);
         await disconnected.Task.WaitAsync(Wait);
         Assert.False(server.IsStarted);
+        await Task.Delay(200);
+        Assert.Equal(1, stops);
     }
 
     [Fact]
@@ -136,6 +139,8 @@ public class CommonNetTests
         using var echo = new UdpClient { LocalIP = endPoint };
         var sender = Signal<EndPoint>();
         echo.Received += (u, remote, data) => { if (data.Length > 0) { sender.TrySetResult(remote); u.Send(data, remote); } };
+        int echoDisconnects = 0;
+        echo.Disconnected += u => Interlocked.Increment(ref echoDisconnects);
         echo.ConnectAndReceive();
 
         var client = new UdpClient { LocalIP = new IPEndPoint(IPAddress.Loopback, 0) };
@@ -165,7 +170,32 @@ public class CommonNetTests
         await listener.ConnectAndReceiveAsync();
         new UdpClient { LocalIP = new IPEndPoint(IPAddress.Loopback, 0) }.Send(Bytes("hi"), listener.LocalIP);
         Assert.Equal("hi", Text(await heard.Task.WaitAsync(Wait)));
+        int listenerDisconnects = 0;
+        listener.Disconnected += u => Interlocked.Increment(ref listenerDisconnects);
         listener.Disconnect();
+        echo.Disconnect();
+        await Task.Delay(200);
+        Assert.Equal((1, 1), (echoDisconnects, listenerDisconnects));
+    }
+
+    [Fact]
+    public async Task UdpClient_ReadsQueuedDatagramsOneAtATime()
+    {
+        using var client = new UdpClient { LocalIP = FreeEndPoint() };
+        var heard = new List<(string, EndPoint)>();
+        client.Received += (u, remote, data) => heard.Add((Text(data), remote));
+        client.Connect();
+        using var one = new UdpClient { LocalIP = new IPEndPoint(IPAddress.Loopback, 0) };
+        using var two = new UdpClient { LocalIP = new IPEndPoint(IPAddress.Loopback, 0) };
+        one.Send(Bytes("from-one"), client.LocalIP);
+        two.Send(Bytes("from-two"), client.LocalIP);
+        one.Send(Bytes("from-three"), client.LocalIP);
+        await Task.Delay(100);
+
+        Assert.Equal("from-one", Text(client.Receive(64)));
+        Assert.Equal("from-two", Text(await client.ReceiveAsync(64)));
+        Assert.Equal("from-three", Text(client.Receive(64)));
+        Assert.Equal(new[] { ("from-one", one.Client.LocalEndPoint), ("from-two", two.Client.LocalEndPoint), ("from-three", one.Client.LocalEndPoint) }, heard);
     }
 
     [Fact]

@@ -22,8 +22,9 @@ public class LegacyNetTests
         var started = Signal<bool>();
         var stopped = Signal<bool>();
         var received = Signal<byte[]>();
+        int stops = 0;
         server.Started += s => started.TrySetResult(true);
-        server.Stopped += s => stopped.TrySetResult(true);
+        server.Stopped += s => { Interlocked.Increment(ref stops); stopped.TrySetResult(true); };
         server.Accepted += (s, c) => c.Received += (cc, data) => received.TrySetResult(data);
         server.StartAndAccept();
         await started.Task.WaitAsync(Wait);
@@ -40,6 +41,8 @@ public class LegacyNetTests
         await stopped.Task.WaitAsync(Wait);
         await disconnected.Task.WaitAsync(Wait);
         Assert.False(server.IsStarted);
+        await Task.Delay(200);
+        Assert.Equal(1, stops);
     }
 
     [Fact]
@@ -95,6 +98,8 @@ public class LegacyNetTests
         using var echo = new UdpClient { LocalIP = endPoint };
         var sender = Signal<EndPoint>();
         echo.Received += (u, remote, data) => { if (data.Length > 0) { sender.TrySetResult(remote); u.Send(data, remote); } };
+        int echoDisconnects = 0;
+        echo.Disconnected += u => Interlocked.Increment(ref echoDisconnects);
         echo.ConnectAndReceive();
 
         var client = new UdpClient { LocalIP = new IPEndPoint(IPAddress.Loopback, 0) };
@@ -110,6 +115,27 @@ public class LegacyNetTests
         client.Disconnect();
         Assert.False(client.IsConnected);
         Assert.Equal(new[] { "connected", $"sent ping to {endPoint}", $"sent abc to {endPoint}", "disconnected" }, events);
+        echo.Disconnect();
+        await Task.Delay(200);
+        Assert.Equal(1, echoDisconnects);
+    }
+
+    [Fact]
+    public void UdpClient_ReadsQueuedDatagramsOneAtATime()
+    {
+        using var client = new UdpClient { LocalIP = FreeEndPoint() };
+        var heard = new List<(string, EndPoint)>();
+        client.Received += (u, remote, data) => heard.Add((Text(data), remote));
+        client.Connect();
+        using var one = new UdpClient { LocalIP = new IPEndPoint(IPAddress.Loopback, 0) };
+        using var two = new UdpClient { LocalIP = new IPEndPoint(IPAddress.Loopback, 0) };
+        one.Send(Bytes("from-one"), client.LocalIP);
+        two.Send(Bytes("from-two"), client.LocalIP);
+        Thread.Sleep(100);
+
+        Assert.Equal("from-one", Text(client.Receive(64)));
+        Assert.Equal("from-two", Text(client.Receive(64)));
+        Assert.Equal(new[] { ("from-one", one.Client.LocalEndPoint), ("from-two", two.Client.LocalEndPoint) }, heard);
     }
 
     [Fact]

@@ -55,9 +55,9 @@ public class TcpServer : IDisposable
     public void Stop()
     {
         if (!IsStarted) return;
+        IsStarted = false;
         Clients.ForEach(e => e.Disconnect());
         Server.SafeClose();
-        IsStarted = false;
         Stopped?.Invoke(this);
     }
 

@@ -54,8 +54,8 @@ public class UdpClient : IDisposable
     public void Disconnect()
     {
         if (!IsConnected) return;
-        Client.SafeClose();
         IsConnected = false;
+        Client.SafeClose();
         Disconnected?.Invoke(this);
     }
 
@@ -100,7 +100,7 @@ public class UdpClient : IDisposable
                     var receivedLength = Client.ReceiveFrom(_receiveBuffer, ref localIp);
                     remoteIp = localIp;
                     memoryStream.Write(_receiveBuffer, 0, receivedLength);
-                    if (Client.Available == 0) break;
+                    break;
                 }
             }
             catch
@@ -137,7 +137,7 @@ public class UdpClient : IDisposable
                     var receivedResult = await Client.ReceiveFromAsync(_receiveBuffer, SocketFlags.None, localIp);
                     remoteIp = receivedResult.RemoteEndPoint;
                     await memoryStream.WriteAsync(_receiveBuffer, 0, receivedResult.ReceivedBytes);
-                    if (Client.Available == 0) break;
+                    break;
                 }
             }
             catch
@@ -174,7 +174,7 @@ public class UdpClient : IDisposable
                 int receivedLength = Client.ReceiveFrom(receiveBuffer, ref localIp);
                 remoteIp = localIp;
                 memoryStream.Write(receiveBuffer, 0, receivedLength);
-                if (Client.Available == 0) break;
+                break;
             }
         }
         catch
@@ -209,7 +209,7 @@ public class UdpClient : IDisposable
                 var receivedResult = await Client.ReceiveFromAsync(receiveBuffer, SocketFlags.None, localIp);
                 remoteIp = receivedResult.RemoteEndPoint;
                 await memoryStream.WriteAsync(receiveBuffer, 0, receivedResult.ReceivedBytes);
-                if (Client.Available == 0) break;
+                break;
             }
         }
         catch
@@ -244,7 +244,7 @@ public class UdpClient : IDisposable
                 int receivedLength = Client.ReceiveFrom(_receiveBuffer, ref localIp);
                 remoteIp = localIp;
                 memoryStream.Write(_receiveBuffer, 0, receivedLength);
-                if (Client.Available == 0) break;
+                break;
             }
         }
         catch
@@ -279,7 +279,7 @@ public class UdpClient : IDisposable
                 var receivedResult = await Client.ReceiveFromAsync(_receiveBuffer, SocketFlags.None, localIp);
                 remoteIp = receivedResult.RemoteEndPoint;
                 await memoryStream.WriteAsync(_receiveBuffer, 0, receivedResult.ReceivedBytes);
-                if (Client.Available == 0) break;
+                break;
             }
         }
         catch

@@ -74,13 +74,13 @@ namespace Common.Net.Legacy.Tcp
         {
             if (!IsStarted) return;
 
+            IsStarted = false;
+
             // 断开所有客户
             Clients.ForEach(e => e.Disconnect());
 
             // 停止用户监听
             Server.SafeClose();
-
-            IsStarted = false;
 
             Stopped?.Invoke(this);
         }

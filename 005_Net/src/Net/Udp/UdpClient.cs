@@ -74,10 +74,10 @@ namespace Common.Net.Legacy.Udp
         {
             if (!IsConnected) return;
 
+            IsConnected = false;
+
             // 断开清理对象
             Client.SafeClose();
-
-            IsConnected = false;
             Disconnected?.Invoke(this);
         }
 
@@ -129,10 +129,7 @@ namespace Common.Net.Legacy.Udp
                         int readLength = Client.ReceiveFrom(_receiveBuffer, SocketFlags.None, ref remoteIP);
                         iep = remoteIP;
                         ms.Write(_receiveBuffer, 0, readLength);
-                        if (Client.Available == 0)
-                        {
-                            break;
-                        }
+                        break;
                     }
                 }
                 catch
@@ -181,10 +178,7 @@ namespace Common.Net.Legacy.Udp
                     int readLength = Client.ReceiveFrom(receiveBuffer, SocketFlags.None, ref remoteIP);
                     iep = remoteIP;
                     ms.Write(receiveBuffer, 0, readLength);
-                    if (Client.Available == 0)
-                    {
-                        break;
-                    }
+                    break;
                 }
             }
             catch
@@ -239,10 +233,7 @@ namespace Common.Net.Legacy.Udp
                     int readLength = Client.ReceiveFrom(_receiveBuffer, SocketFlags.None, ref remoteIP);
                     remoteIp = remoteIP;
                     ms.Write(_receiveBuffer, 0, readLength);
-                    if (Client.Available == 0)
-                    {
-                        break;
-                    }
+                    break;
                 }
             }
             catch
