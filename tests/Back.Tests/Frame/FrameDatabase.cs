@@ -7,7 +7,7 @@ namespace Back.Tests.Frame;
 
 /// <summary>
 /// Tests that reset the PostgreSQL database share this collection, so they never run in parallel.
-/// The connection string comes from FRAME_TEST_CONNECTION, with a localhost default.
+/// The connection strings come from FRAME_TEST_CONNECTION (PostgreSQL) and FRAME_MYSQL_TEST_CONNECTION (MariaDB), with localhost defaults.
 /// </summary>
 [CollectionDefinition(Name)]
 public class FrameDatabase
@@ -17,14 +17,17 @@ public class FrameDatabase
     public static readonly string ConnectionString = Environment.GetEnvironmentVariable("FRAME_TEST_CONNECTION")
         ?? "Host=localhost;Port=5432;Database=frame_test;Username=postgres;Password=postgres";
 
+    public static readonly string MySqlConnectionString = Environment.GetEnvironmentVariable("FRAME_MYSQL_TEST_CONNECTION")
+        ?? "Server=localhost;Port=3306;Database=frame_test;User=frame;Password=frame";
+
     /// <summary> Recreates and seeds the schema, then returns the provider. </summary>
-    public static ServiceProvider Reset()
+    public static ServiceProvider Reset(DatabaseType databaseType = DatabaseType.PostgreSql)
     {
         var services = new ServiceCollection();
         services.AddFrameService(o =>
         {
-            o.DatabaseType = DatabaseType.PostgreSql;
-            o.ConnectionString = ConnectionString;
+            o.DatabaseType = databaseType;
+            o.ConnectionString = databaseType == DatabaseType.MySql ? MySqlConnectionString : ConnectionString;
         });
         services.ResetFrameData();
         return services.BuildServiceProvider();

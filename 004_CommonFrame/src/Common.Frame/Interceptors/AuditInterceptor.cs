@@ -79,7 +79,8 @@ namespace Common.Frame.Interceptors
                     Is_Enable = true,
                     Is_Delete = false,
                     Create_At = DateTime.Now,
-                    Create_By = string.Empty
+                    Create_By = string.Empty,
+                    Update_At = DateTime.Now
                 };
                 // 添加记录
                 audits.Add(audit);

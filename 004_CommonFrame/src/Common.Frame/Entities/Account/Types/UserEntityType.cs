@@ -23,8 +23,8 @@ namespace Common.Frame.Entities.Account.Types
             builder.Property(p => p.QQ).HasColumnName("qq").HasColumnType("varchar(50)");
             builder.Property(p => p.Weixin).HasColumnName("weixin").HasColumnType("varchar(50)");
             builder.Property(p => p.Avatar).HasColumnName("avatar").HasColumnType("text");
-            builder.Property(p => p.Is_Online).HasColumnName("is_online").HasColumnType("bool").IsRequired();
-            builder.Property(p => p.Is_System).HasColumnName("is_system").HasColumnType("bool").IsRequired();
+            builder.Property(p => p.Is_Online).HasColumnName("is_online").IsRequired();
+            builder.Property(p => p.Is_System).HasColumnName("is_system").IsRequired();
             builder.HasIndex(p => p.Username).IsUnique();
         }
     }
