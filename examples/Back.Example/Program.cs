@@ -84,7 +84,7 @@ static async Task Frame(string connectionString, string password)
     services.ResetFrameData();
     using var provider = services.BuildServiceProvider();
     using var scope = provider.CreateScope();
-    var user = await scope.ServiceProvider.GetRequiredService<IUserService>().GetEntityByUsernameAsync("admin");
+    var user = await scope.ServiceProvider.GetRequiredService<IUserService>().GetEntityByUsernameAsync("Admin");
     Console.WriteLine($"user: {user.Username}, password ok: {user.Password == SecurityHelper.HashMD5(password)}");
     var menus = await scope.ServiceProvider.GetRequiredService<IPermissionService>().GetPermissionModelsAsync(user.Id);
     Print(menus, 0);

@@ -39,9 +39,13 @@ public class AccountTests
         using var provider = Reset();
         var users = Get<IUserService>(provider);
         await users.AddAsync(new UserDto { Username = "Disabled", Password = "p", IsEnable = false });
+        var lower = new UserDto { Username = "admin", Password = "p", IsEnable = false };
+        await users.AddAsync(lower);
 
-        var admin = await users.GetEntityByUsernameAsync("aDMIN");
+        var admin = await users.GetEntityByUsernameAsync("Admin");
         Assert.Equal("Admin", admin.Username);
+        Assert.Equal(lower.Id, (await users.GetEntityByUsernameAsync("admin")).Id);
+        Assert.Null(await users.GetEntityByUsernameAsync("Adm_n"));
         Assert.Null(await users.GetEntityByUsernameAsync("nobody"));
         Assert.True(users.ExistUsername("Admin"));
         Assert.False(await users.ExistUsernameAsync("nobody"));
@@ -74,6 +78,10 @@ public class AccountTests
         Assert.Equal(admin.Id, Assert.Single(members.Data).Id);
         Assert.Equal(1, await Get<IRoleService>(provider).UserRemoveAsync(role.Id, new List<UserDto> { admin }));
         Assert.Equal(0, await Get<IRoleService>(provider).UserRemoveAsync(role.Id, new List<UserDto> { admin }));
+        var roles = Get<IRoleService>(provider);
+        await roles.UserAddAsync(role.Id, new List<UserDto> { admin });
+        Assert.Equal(1, await roles.UserRemoveAsync(role.Id, new List<UserDto> { admin }));
+        Assert.Empty((await roles.UserToPageAsync(role.Id, new Page())).Data);
 
         var permissions = Get<IPermissionService>(provider).ToList(e => e.Code == "User" || e.Code == "Role");
         Assert.Equal(2, Get<IRoleService>(provider).PermissionSubmit(role.Id, permissions));
@@ -103,6 +111,10 @@ public class AccountTests
         await Get<IRoleService>(provider).UserAddAsync(role.Id, new List<UserDto> { user });
         var userMenu = Get<IPermissionService>(provider).ToList(e => e.Code == "User").Single();
         Get<IRoleService>(provider).PermissionSubmit(role.Id, new List<PermissionDto> { userMenu });
+        var second = new RoleDto { Name = "Clerks too" };
+        await Get<IRoleService>(provider).AddAsync(second);
+        await Get<IRoleService>(provider).UserAddAsync(second.Id, new List<UserDto> { user });
+        Get<IRoleService>(provider).PermissionSubmit(second.Id, new List<PermissionDto> { userMenu });
 
         var adminTree = Get<IPermissionService>(provider).GetPermissionModels(admin.Id);
         Assert.Equal(new[] { 4, 3 }, adminTree.Select(e => e.Children.Count()));
@@ -112,8 +124,11 @@ public class AccountTests
         Assert.True(await Get<IPermissionService>(provider).CheckTargetAsync(user.Id, "/Account/User/Index/"));
         Assert.False(await Get<IPermissionService>(provider).CheckTargetAsync(user.Id, "/Account/Role/Index/"));
         Assert.Single(await Get<IPermissionService>(provider).GetTargetAsync(admin.Id, "/Account/Role/Index/"));
+        Assert.Single(await Get<IPermissionService>(provider).GetTargetAsync(user.Id, "/Account/User/Index/"));
+        Assert.Single(await Get<IPermissionService>(provider).GetPermissionDtosAsync(user.Id));
 
         await Get<IRoleService>(provider).DisableAsync(role.Id);
+        await Get<IRoleService>(provider).DisableAsync(second.Id);
         Assert.Empty(await Get<IPermissionService>(provider).GetPermissionModelsAsync(user.Id));
 
         userMenu.Name = "Users";

@@ -66,7 +66,7 @@ namespace Common.Frame.Services.Account
             }
             else
             {
-                var result = Repository.DbContext.Set<UserEntity>().Where(e => e.Is_Enable).Where(e => e.Id == userId).SelectMany(e => e.UserRoles).Select(e => e.Role).Where(e => e.Is_Enable).SelectMany(e => e.RolePermissions).Select(e => e.Permission).Where(e => e.Is_Enable).OrderBy(e => e.Sort_Number).ProjectTo<PermissionDto>(Mapper.ConfigurationProvider).ToList();
+                var result = Repository.DbContext.Set<UserEntity>().Where(e => e.Is_Enable).Where(e => e.Id == userId).SelectMany(e => e.UserRoles).Select(e => e.Role).Where(e => e.Is_Enable).SelectMany(e => e.RolePermissions).Select(e => e.Permission).Where(e => e.Is_Enable).Distinct().OrderBy(e => e.Sort_Number).ProjectTo<PermissionDto>(Mapper.ConfigurationProvider).ToList();
                 return result;
             }
         }
@@ -86,7 +86,7 @@ namespace Common.Frame.Services.Account
             }
             else
             {
-                var result = await Repository.DbContext.Set<UserEntity>().Where(e => e.Is_Enable).Where(e => e.Id == userId).SelectMany(e => e.UserRoles).Select(e => e.Role).Where(e => e.Is_Enable).SelectMany(e => e.RolePermissions).Select(e => e.Permission).Where(e => e.Is_Enable).OrderBy(e => e.Sort_Number).ProjectTo<PermissionDto>(Mapper.ConfigurationProvider).ToListAsync();
+                var result = await Repository.DbContext.Set<UserEntity>().Where(e => e.Is_Enable).Where(e => e.Id == userId).SelectMany(e => e.UserRoles).Select(e => e.Role).Where(e => e.Is_Enable).SelectMany(e => e.RolePermissions).Select(e => e.Permission).Where(e => e.Is_Enable).Distinct().OrderBy(e => e.Sort_Number).ProjectTo<PermissionDto>(Mapper.ConfigurationProvider).ToListAsync();
                 return result;
             }
         }
@@ -157,7 +157,7 @@ namespace Common.Frame.Services.Account
             }
             else
             {
-                var result = await Repository.DbContext.Set<UserEntity>().Where(e => e.Is_Enable).Where(e => e.Id == userId).SelectMany(e => e.UserRoles).Select(e => e.Role).Where(e => e.Is_Enable).SelectMany(e => e.RolePermissions).Select(e => e.Permission).Where(e => e.Is_Enable).Where(e => e.Target == target).ProjectTo<PermissionDto>(Mapper.ConfigurationProvider).ToListAsync();
+                var result = await Repository.DbContext.Set<UserEntity>().Where(e => e.Is_Enable).Where(e => e.Id == userId).SelectMany(e => e.UserRoles).Select(e => e.Role).Where(e => e.Is_Enable).SelectMany(e => e.RolePermissions).Select(e => e.Permission).Where(e => e.Is_Enable).Where(e => e.Target == target).Distinct().ProjectTo<PermissionDto>(Mapper.ConfigurationProvider).ToListAsync();
                 return result;
             }
         }

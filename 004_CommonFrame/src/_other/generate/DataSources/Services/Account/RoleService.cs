@@ -126,10 +126,10 @@ namespace Common.Frame.Services.Account
                     Role_Id = keyValue
                 };
 
-                bool isExist = await UnitOfWork.Set<UserRoleEntity>().AnyAsync(ur => ur.User_Id == userRole.User_Id && ur.Role_Id == userRole.Role_Id);
-                if (isExist)
+                UserRoleEntity storedUserRole = await UnitOfWork.Set<UserRoleEntity>().FirstOrDefaultAsync(ur => ur.User_Id == userRole.User_Id && ur.Role_Id == userRole.Role_Id);
+                if (storedUserRole != null)
                 {
-                    UnitOfWork.Set<UserRoleEntity>().Remove(userRole);
+                    UnitOfWork.Set<UserRoleEntity>().Remove(storedUserRole);
                     result++;
                 }
             }

@@ -65,7 +65,7 @@ namespace Common.Frame.Services.Account
         /// <returns>实体数据对象</returns>
         public async Task<UserDto> GetEntityByUsernameAsync(string username)
         {
-            var userEntity = await Repository.Set().FirstOrDefaultAsync(e => EF.Functions.ILike(e.Username, username));
+            var userEntity = await Repository.Set().FirstOrDefaultAsync(e => e.Username == username);
             var result = Mapper.Map<UserDto>(userEntity);
             return result;
         }
