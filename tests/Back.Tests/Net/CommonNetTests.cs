@@ -69,7 +69,7 @@ public class CommonNetTests
         Assert.True(await connected.Task.WaitAsync(Wait));
         Assert.Equal("ping", Text(await client.SendAndReceiveAsync(Bytes("ping"))));
         Assert.True(await client.SendAsync(Bytes("again")));
-        Assert.Equal("again", Text(await client.ReceiveAsync(64)));
+        Assert.Equal("again", Text(await client.ReceiveAsync(5)));
         await client.DisconnectAsync();
         Assert.False(client.IsConnected);
 
@@ -99,7 +99,7 @@ public class CommonNetTests
         Assert.True(client.IsConnected);
         Assert.Equal("ping", Text(client.SendAndReceive(Bytes("ping"))));
         client.Send(Bytes("abc"));
-        Assert.Equal("abc", Text(client.Receive(64)));
+        Assert.Equal("abc", Text(client.Receive(3)));
         client.Disconnect();
 
         Assert.False(client.IsConnected);
@@ -130,6 +130,126 @@ public class CommonNetTests
         client.ConnectAndReceive();
         (await accepted.Task.WaitAsync(Wait)).Disconnect();
         Assert.True(await disconnected.Task.WaitAsync(Wait));
+
+        accepted = Signal<TcpClient>();
+        var reset = new TcpClient { RemoteIP = endPoint };
+        disconnected = Signal<bool>();
+        reset.Disconnected += c => disconnected.TrySetResult(true);
+        reset.ConnectAndReceive();
+        var peer = (await accepted.Task.WaitAsync(Wait)).Client;
+        peer.LingerState = new LingerOption(true, 0);
+        peer.Close();
+        Assert.True(await disconnected.Task.WaitAsync(Wait));
+    }
+
+    [Fact]
+    public async Task TcpClient_ConnectTimeoutClosesTheAttemptAndSendFails()
+    {
+        using var listener = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+        listener.Bind(new IPEndPoint(IPAddress.Loopback, 0));
+        listener.Listen(0);
+        var endPoint = (IPEndPoint)listener.LocalEndPoint;
+        var queued = new List<Socket>();
+        for (int i = 0; i < 3; i++)
+        {
+            var socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+            socket.ConnectAsync(endPoint).Wait(300);
+            queued.Add(socket);
+        }
+
+        var client = new TcpClient { RemoteIP = endPoint, ConnectTimeout = 500 };
+        client.Connect();
+        Assert.False(client.IsConnected);
+        Assert.True(client.Client.SafeHandle.IsClosed);
+        Assert.False(client.Send(Bytes("lost")));
+        var watch = System.Diagnostics.Stopwatch.StartNew();
+        var connecting = client.ConnectAsync();
+        Assert.True(watch.ElapsedMilliseconds < 250);
+        await connecting;
+        Assert.False(client.IsConnected);
+        Assert.True(client.Client.SafeHandle.IsClosed);
+        Assert.False(await client.SendAsync(Bytes("lost")));
+        queued.ForEach(e => e.Close());
+    }
+
+    [Fact]
+    public async Task TcpClient_ReceivesTheAskedLength()
+    {
+        var endPoint = FreeEndPoint();
+        using var server = new TcpServer { LocalIP = endPoint };
+        var accepted = Signal<TcpClient>();
+        server.Accepted += (s, c) => accepted.TrySetResult(c);
+        server.StartAndAccept();
+        using var client = new TcpClient { RemoteIP = endPoint };
+        client.Connect();
+        var peer = await accepted.Task.WaitAsync(Wait);
+
+        peer.Send(Bytes("abcdef"));
+        Assert.Equal("abc", Text(client.Receive(3)));
+        Assert.Equal("def", Text(await client.ReceiveAsync(3)));
+        var late = Task.Run(async () => { peer.Send(Bytes("wor")); await Task.Delay(200); peer.Send(Bytes("ld")); });
+        Assert.Equal("world", Text(client.Receive(5)));
+        await late;
+    }
+
+    [Fact]
+    public async Task TcpServer_DropsClosedClientsFromItsList()
+    {
+        var endPoint = FreeEndPoint();
+        using var server = new TcpServer { LocalIP = endPoint };
+        var closed = Signal<bool>();
+        int accepted = 0;
+        server.Accepted += (s, c) => { Interlocked.Increment(ref accepted); c.Disconnected += cc => closed.TrySetResult(true); };
+        server.StartAndAccept();
+        var first = new TcpClient { RemoteIP = endPoint };
+        first.Connect();
+        first.Disconnect();
+        await closed.Task.WaitAsync(Wait);
+
+        using var second = new TcpClient { RemoteIP = endPoint };
+        second.Connect();
+        Assert.True(SpinWait.SpinUntil(() => accepted == 2, Wait));
+        Assert.Single(server.Clients);
+    }
+
+    [Fact]
+    public async Task Clients_KeepListeningPastTheReceiveTimeout()
+    {
+        var endPoint = FreeEndPoint();
+        using var server = new TcpServer { LocalIP = endPoint };
+        var accepted = Signal<TcpClient>();
+        server.Accepted += (s, c) => accepted.TrySetResult(c);
+        server.StartAndAccept();
+        using var tcp = new TcpClient { RemoteIP = endPoint, ReceiveTimeout = 200 };
+        var tcpHeard = Signal<byte[]>();
+        tcp.Received += (c, data) => tcpHeard.TrySetResult(data);
+        tcp.ConnectAndReceive();
+        var peer = await accepted.Task.WaitAsync(Wait);
+
+        using var udp = new UdpClient { LocalIP = FreeEndPoint(), ReceiveTimeout = 200 };
+        var udpHeard = Signal<byte[]>();
+        udp.Received += (u, remote, data) => udpHeard.TrySetResult(data);
+        udp.ConnectAndReceive();
+
+        var (port, device, socat) = SerialPair();
+        using var _ = socat;
+        using var serialPeer = new SerialPort(device);
+        serialPeer.Open();
+        using var com = new ComClient { PortName = port, ReadTimeout = 200 };
+        var comHeard = Signal<byte[]>();
+        com.Readed += (c, data) => comHeard.TrySetResult(data);
+        com.OpenAndRead();
+
+        await Task.Delay(700);
+        Assert.True(tcp.IsConnected);
+        Assert.True(udp.IsConnected);
+        Assert.True(com.IsOpen);
+        peer.Send(Bytes("tcp"));
+        Assert.Equal("tcp", Text(await tcpHeard.Task.WaitAsync(Wait)));
+        new UdpClient { LocalIP = new IPEndPoint(IPAddress.Loopback, 0) }.Send(Bytes("udp"), udp.LocalIP);
+        Assert.Equal("udp", Text(await udpHeard.Task.WaitAsync(Wait)));
+        serialPeer.Write("com");
+        Assert.Equal("com", Text(await comHeard.Task.WaitAsync(Wait)));
     }
 
     [Fact]
@@ -217,7 +337,7 @@ public class CommonNetTests
         var buffer = new byte[64];
         Assert.Equal("hello", Text(buffer[..peer.BaseStream.Read(buffer)]));
         peer.Write("world");
-        Assert.Equal("world", Text(client.Read(64)));
+        Assert.Equal("world", Text(client.Read(5)));
         var answer = Task.Run(() => { peer.BaseStream.Read(buffer); peer.Write("pong"); });
         Assert.Equal("pong", Text(client.WriteAndRead(Bytes("ping"))));
         await answer;
@@ -248,7 +368,10 @@ public class CommonNetTests
         var buffer = new byte[64];
         Assert.Equal("hello", Text(buffer[..peer.BaseStream.Read(buffer)]));
         peer.Write("world");
-        Assert.Equal("world", Text(await client.ReadAsync(64)));
+        Assert.Equal("world", Text(await client.ReadAsync(5)));
+        peer.Write("abcdef");
+        Assert.Equal("abc", Text(client.Read(3)));
+        Assert.Equal("def", Text(await client.ReadAsync(3)));
         var answer = Task.Run(() => { peer.BaseStream.Read(buffer); peer.Write("pong"); });
         Assert.Equal("pong", Text(await client.WriteAndReadAsync(Bytes("ping"))));
         await answer;

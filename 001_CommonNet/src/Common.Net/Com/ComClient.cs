@@ -109,6 +109,10 @@ public class ComClient : IDisposable
                     if (Client.BytesToRead == 0) break;
                 }
             }
+            catch (TimeoutException)
+            {
+                continue;
+            }
             catch
             {
                 Close();
@@ -172,10 +176,10 @@ public class ComClient : IDisposable
                     Close();
                     return null;
                 }
-                int WritedLength = Client.BaseStream.Read(ReadBuffer);
+                int WritedLength = Client.BaseStream.Read(ReadBuffer, 0, length - (int)memoryStream.Length);
                 memoryStream.Write(ReadBuffer, 0, WritedLength);
                 Thread.Sleep(100);
-                if (Client.BytesToRead == 0) break;
+                if (memoryStream.Length == length) break;
             }
         }
         catch
@@ -206,10 +210,10 @@ public class ComClient : IDisposable
                     await CloseAsync();
                     return null;
                 }
-                var WritedLength = await Client.BaseStream.ReadAsync(ReadBuffer);
+                var WritedLength = await Client.BaseStream.ReadAsync(ReadBuffer.AsMemory(0, length - (int)memoryStream.Length));
                 await memoryStream.WriteAsync(ReadBuffer, 0, WritedLength);
                 await Task.Delay(100);
-                if (Client.BytesToRead == 0) break;
+                if (memoryStream.Length == length) break;
             }
         }
         catch

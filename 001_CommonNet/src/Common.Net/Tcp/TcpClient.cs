@@ -18,6 +18,7 @@ public class TcpClient : IDisposable
     public int SendTimeout { get; set; } = 10_000;
     public int ReceiveTimeout { get; set; } = 10_000;
     private readonly byte[] _receiveBuffer = new byte[8196];
+    private Socket _closedClient;
 
     public TcpClient()
     {
@@ -38,7 +39,7 @@ public class TcpClient : IDisposable
             if (IsConnected) Connected?.Invoke(this);
             return;
         }
-        Disconnect();
+        Client.SafeClose();
     }
 
     public async Task ConnectAsync()
@@ -48,9 +49,10 @@ public class TcpClient : IDisposable
         Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.SendTimeout, SendTimeout);
         Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReceiveTimeout, ReceiveTimeout);
         var task = Client.ConnectAsync(RemoteIP);
-        int index = Task.WaitAny(new[] { task }, ConnectTimeout);
+        await Task.WhenAny(task, Task.Delay(ConnectTimeout));
         if (IsConnected) Connected?.Invoke(this);
-        else await DisconnectAsync();
+        else Client.SafeClose();
+        _ = task.ContinueWith(t => t.Exception);
     }
 
     public void ConnectAndReceive()
@@ -69,7 +71,8 @@ public class TcpClient : IDisposable
 
     public void Disconnect()
     {
-        if (!IsConnected) return;
+        if (Client == null || Client == _closedClient) return;
+        _closedClient = Client;
         Client.SafeClose();
         Disconnected?.Invoke(this);
     }
@@ -83,6 +86,7 @@ public class TcpClient : IDisposable
     public bool Send(byte[] data)
     {
         if (!IsConnected) Connect();
+        if (!IsConnected) return false;
         Client.Send(data);
         Sent?.Invoke(this, data);
         return IsConnected;
@@ -91,6 +95,7 @@ public class TcpClient : IDisposable
     public async Task<bool> SendAsync(byte[] data)
     {
         if (!IsConnected) await ConnectAsync();
+        if (!IsConnected) return false;
         await Client.SendAsync(data, SocketFlags.None);
         Sent?.Invoke(this, data);
         return IsConnected;
@@ -114,6 +119,10 @@ public class TcpClient : IDisposable
                     memoryStream.Write(_receiveBuffer, 0, receivedLength);
                     if (Client.Available == 0) break;
                 }
+            }
+            catch (SocketException e) when (e.SocketErrorCode == SocketError.TimedOut)
+            {
+                continue;
             }
             catch
             {
@@ -177,9 +186,9 @@ public class TcpClient : IDisposable
                     Disconnect();
                     return null;
                 }
-                int receivedLength = Client.Receive(receiveBuffer);
+                int receivedLength = Client.Receive(receiveBuffer, 0, length - (int)memoryStream.Length, SocketFlags.None);
                 memoryStream.Write(receiveBuffer, 0, receivedLength);
-                if (Client.Available == 0) break;
+                if (receivedLength == 0 || memoryStream.Length == length) break;
             }
         }
         catch
@@ -209,9 +218,9 @@ public class TcpClient : IDisposable
                     await DisconnectAsync();
                     return null;
                 }
-                int receivedLength = await Client.ReceiveAsync(receiveBuffer, SocketFlags.None);
+                int receivedLength = await Client.ReceiveAsync(receiveBuffer.AsMemory(0, length - (int)memoryStream.Length), SocketFlags.None);
                 await memoryStream.WriteAsync(receiveBuffer, 0, receivedLength);
-                if (Client.Available == 0) break;
+                if (receivedLength == 0 || memoryStream.Length == length) break;
             }
         }
         catch

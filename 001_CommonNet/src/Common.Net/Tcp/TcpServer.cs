@@ -83,6 +83,7 @@ public class TcpServer : IDisposable
                 break;
             }
             TcpClient client = new() { Client = scoket };
+            Clients.RemoveAll(e => !e.IsConnected);
             Clients.Add(client);
             Accepted?.Invoke(this, client);
             client.Connected?.Invoke(client);
@@ -111,6 +112,7 @@ public class TcpServer : IDisposable
                 break;
             }
             TcpClient client = new() { Client = scoket };
+            Clients.RemoveAll(e => !e.IsConnected);
             Clients.Add(client);
             Accepted?.Invoke(this, client);
             client.Connected?.Invoke(client);

@@ -103,6 +103,10 @@ public class UdpClient : IDisposable
                     break;
                 }
             }
+            catch (SocketException e) when (e.SocketErrorCode == SocketError.TimedOut)
+            {
+                continue;
+            }
             catch
             {
                 Disconnect();
