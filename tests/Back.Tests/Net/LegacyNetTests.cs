@@ -63,7 +63,7 @@ public class LegacyNetTests
         Assert.True(client.IsConnected);
         Assert.Equal("ping", Text(client.SendAndReceive(Bytes("ping"))));
         client.Send(Bytes("abc"));
-        Assert.Equal("abc", Text(client.Receive(64)));
+        Assert.Equal("abc", Text(client.Receive(3)));
         client.Disconnect();
 
         Assert.False(client.IsConnected);
@@ -89,6 +89,86 @@ public class LegacyNetTests
         client.ConnectAndReceive();
         (await accepted.Task.WaitAsync(Wait)).Disconnect();
         Assert.True(await disconnected.Task.WaitAsync(Wait));
+
+        accepted = Signal<TcpClient>();
+        var reset = new TcpClient { RemoteIP = endPoint };
+        disconnected = Signal<bool>();
+        reset.Disconnected += c => disconnected.TrySetResult(true);
+        reset.ConnectAndReceive();
+        var peer = (await accepted.Task.WaitAsync(Wait)).Client;
+        peer.LingerState = new LingerOption(true, 0);
+        peer.Close();
+        Assert.True(await disconnected.Task.WaitAsync(Wait));
+        Assert.Single(server.Clients);
+    }
+
+    [Fact]
+    public async Task TcpClientAndComClient_ReceiveTheAskedLength()
+    {
+        var endPoint = FreeEndPoint();
+        using var server = new TcpServer { LocalIP = endPoint };
+        var accepted = Signal<TcpClient>();
+        server.Accepted += (s, c) => accepted.TrySetResult(c);
+        server.StartAndAccept();
+        using var client = new TcpClient { RemoteIP = endPoint };
+        client.Connect();
+        var peer = await accepted.Task.WaitAsync(Wait);
+        peer.Send(Bytes("abcdef"));
+        Assert.Equal("abc", Text(client.Receive(3)));
+        Assert.Equal("def", Text(client.Receive(3)));
+        var late = Task.Run(async () => { peer.Send(Bytes("wor")); await Task.Delay(200); peer.Send(Bytes("ld")); });
+        Assert.Equal("world", Text(client.Receive(5)));
+        await late;
+
+        var (port, device, socat) = SerialPair();
+        using var _ = socat;
+        using var serialPeer = new SerialPort(device);
+        serialPeer.Open();
+        using var com = new ComClient { PortName = port, ReadTimeout = 5000 };
+        com.Connect();
+        serialPeer.Write("abcdef");
+        Assert.Equal("abc", Text(com.Receive(3)));
+        Assert.Equal("def", Text(com.Receive(3)));
+    }
+
+    [Fact]
+    public async Task Clients_KeepListeningPastTheReceiveTimeout()
+    {
+        var endPoint = FreeEndPoint();
+        using var server = new TcpServer { LocalIP = endPoint };
+        var accepted = Signal<TcpClient>();
+        server.Accepted += (s, c) => accepted.TrySetResult(c);
+        server.StartAndAccept();
+        using var tcp = new TcpClient { RemoteIP = endPoint, ReceiveTimeout = 200 };
+        var tcpHeard = Signal<byte[]>();
+        tcp.Received += (c, data) => tcpHeard.TrySetResult(data);
+        tcp.ConnectAndReceive();
+        var peer = await accepted.Task.WaitAsync(Wait);
+
+        using var udp = new UdpClient { LocalIP = FreeEndPoint(), ReceiveTimeout = 200 };
+        var udpHeard = Signal<byte[]>();
+        udp.Received += (u, remote, data) => udpHeard.TrySetResult(data);
+        udp.ConnectAndReceive();
+
+        var (port, device, socat) = SerialPair();
+        using var _ = socat;
+        using var serialPeer = new SerialPort(device);
+        serialPeer.Open();
+        using var com = new ComClient { PortName = port, ReadTimeout = 200 };
+        var comHeard = Signal<byte[]>();
+        com.Received += (c, data) => comHeard.TrySetResult(data);
+        com.ConnectAndReceive();
+
+        await Task.Delay(700);
+        Assert.True(tcp.IsConnected);
+        Assert.True(udp.IsConnected);
+        Assert.True(com.IsConnected);
+        peer.Send(Bytes("tcp"));
+        Assert.Equal("tcp", Text(await tcpHeard.Task.WaitAsync(Wait)));
+        new UdpClient { LocalIP = new IPEndPoint(IPAddress.Loopback, 0) }.Send(Bytes("udp"), udp.LocalIP);
+        Assert.Equal("udp", Text(await udpHeard.Task.WaitAsync(Wait)));
+        serialPeer.Write("com");
+        Assert.Equal("com", Text(await comHeard.Task.WaitAsync(Wait)));
     }
 
     [Fact]
@@ -157,7 +237,7 @@ public class LegacyNetTests
         var buffer = new byte[64];
         Assert.Equal("hello", Text(buffer[..peer.BaseStream.Read(buffer)]));
         peer.Write("world");
-        Assert.Equal("world", Text(client.Receive(64)));
+        Assert.Equal("world", Text(client.Receive(5)));
         var answer = Task.Run(() => { peer.BaseStream.Read(buffer); peer.Write("pong"); });
         Assert.Equal("pong", Text(client.SendAndReceive(Bytes("ping"))));
         await answer;

@@ -167,6 +167,10 @@ namespace Common.Net.Legacy.Com
                         }
                     }
                 }
+                catch (TimeoutException)
+                {
+                    continue;
+                }
                 catch
                 {
                     Disconnect();
@@ -212,10 +216,10 @@ namespace Common.Net.Legacy.Com
                     }
 
                     // 读取数据
-                    int readLength = Client.BaseStream.Read(receiveBuffer, 0, receiveBuffer.Length);
+                    int readLength = Client.BaseStream.Read(receiveBuffer, 0, length - (int)ms.Length);
                     ms.Write(receiveBuffer, 0, readLength);
                     Thread.Sleep(100);
-                    if (Client.BytesToRead == 0)
+                    if (ms.Length == length)
                     {
                         break;
                     }

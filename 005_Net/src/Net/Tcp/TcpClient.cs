@@ -43,6 +43,9 @@ namespace Common.Net.Legacy.Tcp
         // 接受缓冲
         private readonly byte[] _receiveBuffer = new byte[8196];
 
+        // 已关闭的客户端
+        private Socket _closedClient;
+
         public TcpClient()
         {
             Id = Guid.NewGuid();
@@ -69,7 +72,8 @@ namespace Common.Net.Legacy.Tcp
 
         public void Disconnect()
         {
-            if (!IsConnected) return;
+            if (Client == null || Client == _closedClient) return;
+            _closedClient = Client;
 
             // 断开清理对象
             Client.SafeClose();
@@ -127,6 +131,10 @@ namespace Common.Net.Legacy.Tcp
                         }
                     }
                 }
+                catch (SocketException e) when (e.SocketErrorCode == SocketError.TimedOut)
+                {
+                    continue;
+                }
                 catch
                 {
                     Disconnect();
@@ -165,9 +173,9 @@ namespace Common.Net.Legacy.Tcp
                         Disconnect();
                         return null;
                     }
-                    int readLength = Client.Receive(receiveBuffer, SocketFlags.None);
+                    int readLength = Client.Receive(receiveBuffer, 0, length - (int)ms.Length, SocketFlags.None);
                     ms.Write(receiveBuffer, 0, readLength);
-                    if (Client.Available == 0)
+                    if (readLength == 0 || ms.Length == length)
                     {
                         break;
                     }

@@ -114,6 +114,7 @@ namespace Common.Net.Legacy.Tcp
                 {
                     Client = tcpSocket
                 };
+                Clients.RemoveAll(e => !e.IsConnected);
                 Clients.Add(client);
 
                 // 通知侦听

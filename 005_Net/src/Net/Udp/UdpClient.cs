@@ -132,6 +132,10 @@ namespace Common.Net.Legacy.Udp
                         break;
                     }
                 }
+                catch (SocketException e) when (e.SocketErrorCode == SocketError.TimedOut)
+                {
+                    continue;
+                }
                 catch
                 {
                     Disconnect();
