@@ -1,3 +1,4 @@
+using System.Diagnostics;
 using System.IO.Ports;
 using System.Net;
 using System.Net.Sockets;
@@ -140,6 +141,7 @@ public class CommonNetTests
         peer.LingerState = new LingerOption(true, 0);
         peer.Close();
         Assert.True(await disconnected.Task.WaitAsync(Wait));
+        Assert.Single(server.Clients);
     }
 
     [Fact]
@@ -162,7 +164,7 @@ public class CommonNetTests
         Assert.False(client.IsConnected);
         Assert.True(client.Client.SafeHandle.IsClosed);
         Assert.False(client.Send(Bytes("lost")));
-        var watch = System.Diagnostics.Stopwatch.StartNew();
+        var watch = Stopwatch.StartNew();
         var connecting = client.ConnectAsync();
         Assert.True(watch.ElapsedMilliseconds < 250);
         await connecting;
@@ -190,26 +192,6 @@ public class CommonNetTests
         var late = Task.Run(async () => { peer.Send(Bytes("wor")); await Task.Delay(200); peer.Send(Bytes("ld")); });
         Assert.Equal("world", Text(client.Receive(5)));
         await late;
-    }
-
-    [Fact]
-    public async Task TcpServer_DropsClosedClientsFromItsList()
-    {
-        var endPoint = FreeEndPoint();
-        using var server = new TcpServer { LocalIP = endPoint };
-        var closed = Signal<bool>();
-        int accepted = 0;
-        server.Accepted += (s, c) => { Interlocked.Increment(ref accepted); c.Disconnected += cc => closed.TrySetResult(true); };
-        server.StartAndAccept();
-        var first = new TcpClient { RemoteIP = endPoint };
-        first.Connect();
-        first.Disconnect();
-        await closed.Task.WaitAsync(Wait);
-
-        using var second = new TcpClient { RemoteIP = endPoint };
-        second.Connect();
-        Assert.True(SpinWait.SpinUntil(() => accepted == 2, Wait));
-        Assert.Single(server.Clients);
     }
 
     [Fact]
