@@ -19,7 +19,7 @@ public class ComClient : IDisposable
     public SerialPort Client { get; set; }
     public int WriteTimeout { get; set; } = 10_000;
     public int ReadTimeout { get; set; } = 10_000;
-    private readonly byte[] _ReadBuffer = new byte[8196];
+    private readonly byte[] _readBuffer = new byte[8196];
 
     public ComClient()
     {
@@ -103,8 +103,8 @@ public class ComClient : IDisposable
                         Close();
                         return;
                     }
-                    int WritedLength = Client.BaseStream.Read(_ReadBuffer);
-                    memoryStream.Write(_ReadBuffer, 0, WritedLength);
+                    int readLength = Client.BaseStream.Read(_readBuffer);
+                    memoryStream.Write(_readBuffer, 0, readLength);
                     Thread.Sleep(100);
                     if (Client.BytesToRead == 0) break;
                 }
@@ -142,8 +142,8 @@ public class ComClient : IDisposable
                         await CloseAsync();
                         return;
                     }
-                    var WritedLength = await Client.BaseStream.ReadAsync(_ReadBuffer);
-                    await memoryStream.WriteAsync(_ReadBuffer, 0, WritedLength);
+                    var readLength = await Client.BaseStream.ReadAsync(_readBuffer);
+                    await memoryStream.WriteAsync(_readBuffer, 0, readLength);
                     await Task.Delay(100);
                     if (Client.BytesToRead == 0) break;
                 }
@@ -160,7 +160,7 @@ public class ComClient : IDisposable
 
     public byte[] Read(int length)
     {
-        var ReadBuffer = new byte[length];
+        var readBuffer = new byte[length];
         using MemoryStream memoryStream = new();
         try
         {
@@ -176,8 +176,8 @@ public class ComClient : IDisposable
                     Close();
                     return null;
                 }
-                int WritedLength = Client.BaseStream.Read(ReadBuffer, 0, length - (int)memoryStream.Length);
-                memoryStream.Write(ReadBuffer, 0, WritedLength);
+                int readLength = Client.BaseStream.Read(readBuffer, 0, length - (int)memoryStream.Length);
+                memoryStream.Write(readBuffer, 0, readLength);
                 Thread.Sleep(100);
                 if (memoryStream.Length == length) break;
             }
@@ -194,7 +194,7 @@ public class ComClient : IDisposable
 
     public async Task<byte[]> ReadAsync(int length)
     {
-        var ReadBuffer = new byte[length];
+        var readBuffer = new byte[length];
         using MemoryStream memoryStream = new();
         try
         {
@@ -210,8 +210,8 @@ public class ComClient : IDisposable
                     await CloseAsync();
                     return null;
                 }
-                var WritedLength = await Client.BaseStream.ReadAsync(ReadBuffer.AsMemory(0, length - (int)memoryStream.Length));
-                await memoryStream.WriteAsync(ReadBuffer, 0, WritedLength);
+                var readLength = await Client.BaseStream.ReadAsync(readBuffer.AsMemory(0, length - (int)memoryStream.Length));
+                await memoryStream.WriteAsync(readBuffer, 0, readLength);
                 await Task.Delay(100);
                 if (memoryStream.Length == length) break;
             }
@@ -228,8 +228,8 @@ public class ComClient : IDisposable
 
     public byte[] WriteAndRead(byte[] data)
     {
-        var WriteResult = Write(data);
-        if (!WriteResult) return null;
+        var writeResult = Write(data);
+        if (!writeResult) return null;
         using MemoryStream memoryStream = new();
         try
         {
@@ -245,8 +245,8 @@ public class ComClient : IDisposable
                     Close();
                     return null;
                 }
-                int WritedLength = Client.BaseStream.Read(_ReadBuffer);
-                memoryStream.Write(_ReadBuffer, 0, WritedLength);
+                int readLength = Client.BaseStream.Read(_readBuffer);
+                memoryStream.Write(_readBuffer, 0, readLength);
                 Thread.Sleep(100);
                 if (Client.BytesToRead == 0) break;
             }
@@ -263,8 +263,8 @@ public class ComClient : IDisposable
 
     public async Task<byte[]> WriteAndReadAsync(byte[] data)
     {
-        var WriteResult = await WriteAsync(data);
-        if (!WriteResult) return null;
+        var writeResult = await WriteAsync(data);
+        if (!writeResult) return null;
         using MemoryStream memoryStream = new();
         try
         {
@@ -280,8 +280,8 @@ public class ComClient : IDisposable
                     await CloseAsync();
                     return null;
                 }
-                var WritedLength = await Client.BaseStream.ReadAsync(_ReadBuffer);
-                await memoryStream.WriteAsync(_ReadBuffer, 0, WritedLength);
+                var readLength = await Client.BaseStream.ReadAsync(_readBuffer);
+                await memoryStream.WriteAsync(_readBuffer, 0, readLength);
                 await Task.Delay(100);
                 if (Client.BytesToRead == 0) break;
             }

@@ -72,17 +72,17 @@ public class TcpServer : IDisposable
         while (true)
         {
             if (!IsStarted) Start();
-            Socket scoket;
+            Socket socket;
             try
             {
-                scoket = Server.Accept();
+                socket = Server.Accept();
             }
             catch
             {
                 Stop();
                 break;
             }
-            TcpClient client = new() { Client = scoket };
+            TcpClient client = new() { Client = socket };
             Clients.RemoveAll(e => !e.IsConnected);
             Clients.Add(client);
             Accepted?.Invoke(this, client);
@@ -101,17 +101,17 @@ public class TcpServer : IDisposable
         while (true)
         {
             if (!IsStarted) await StartAsync();
-            Socket scoket;
+            Socket socket;
             try
             {
-                scoket = await Server.AcceptAsync();
+                socket = await Server.AcceptAsync();
             }
             catch
             {
                 await StopAsync();
                 break;
             }
-            TcpClient client = new() { Client = scoket };
+            TcpClient client = new() { Client = socket };
             Clients.RemoveAll(e => !e.IsConnected);
             Clients.Add(client);
             Accepted?.Invoke(this, client);
