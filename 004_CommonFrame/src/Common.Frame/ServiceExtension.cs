@@ -49,7 +49,6 @@ public static class ServiceExtension
         services.AddAutoMapper(typeof(MapperProfile));
 
         #region Service
-        var provider = services.BuildServiceProvider();
         services.AddScoped<IUserService, UserService>();
         services.AddScoped<IRoleService, RoleService>();
         services.AddScoped<IPermissionService, PermissionService>();

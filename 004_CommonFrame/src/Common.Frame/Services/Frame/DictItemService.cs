@@ -15,7 +15,7 @@ using Common.Service.Service;
 
 namespace Common.Frame.Services.Frame;
 
-public class DictItemService : Common.Service.Service.BaseService<FrameContext, DictItemEntity, DictItemDto>, IDictItemService
+public class DictItemService : BaseService<FrameContext, DictItemEntity, DictItemDto>, IDictItemService
 {
     public DictItemService(IUnitOfWork<FrameContext> unitOfWork, IRepository<FrameContext, DictItemEntity> repository, IMapper mapper) : base(unitOfWork, repository, mapper)
     {
@@ -41,18 +41,18 @@ public class DictItemService : Common.Service.Service.BaseService<FrameContext, 
 
     public override DictItemDto FirstOrDefault(System.Linq.Expressions.Expression<Func<DictItemDto, bool>> whereExpressionDto)
     {
-        var entity = Repository.Set().Include(e => e.Dict)
+        var dto = Repository.Set().Include(e => e.Dict)
             .ProjectTo<DictItemDto>(Mapper.ConfigurationProvider)
             .Where(whereExpressionDto).FirstOrDefault();
-        return entity;
+        return dto;
     }
 
     public override Task<DictItemDto> FirstOrDefaultAsync(System.Linq.Expressions.Expression<Func<DictItemDto, bool>> whereExpressionDto)
     {
-        var entity =  Repository.Set().Include(e => e.Dict)
+        var dto =  Repository.Set().Include(e => e.Dict)
             .ProjectTo<DictItemDto>(Mapper.ConfigurationProvider)
             .Where(whereExpressionDto).FirstOrDefaultAsync();
-        return entity;
+        return dto;
     }
 
     #region 增删改

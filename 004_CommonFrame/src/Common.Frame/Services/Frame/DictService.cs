@@ -14,9 +14,9 @@ public class DictService : BaseService<FrameContext, DictEntity, DictDto>, IDict
     {
     }
 
-    public override async Task<int> UpdateAsync(DictDto dicKeyDto)
+    public override async Task<int> UpdateAsync(DictDto dictDto)
     {
-        var result = await UpdateAsync(dicKeyDto, e => e.Name, e => e.Code,e=>e.IsEnable);
+        var result = await UpdateAsync(dictDto, e => e.Name, e => e.Code,e=>e.IsEnable);
         return result;
     }
 }
