@@ -166,8 +166,8 @@ namespace Common.OpenCv
             Cv2.CvtColor(frame1, grayFrame, ColorConversionCodes.BGR2GRAY);
 
             // 计算最小检测窗口大小
-            int temp = Math.Min(grayFrame.Width, grayFrame.Height);
-            Size minSize = new(temp / 10, temp / 10);
+            int shortSide = Math.Min(grayFrame.Width, grayFrame.Height);
+            Size minSize = new(shortSide / 10, shortSide / 10);
 
             // 使用HaarCascade分类器检测人脸
             Rect[] faces = HaarCascade?.DetectMultiScale(grayFrame, 1.08, 2, HaarDetectionTypes.ScaleImage, minSize);
@@ -369,7 +369,7 @@ namespace Common.OpenCv
         /// <returns></returns>
         public static double PointRectTest(Rect rect, Point2f pt, bool measureDist)
         {
-            //创建矩形的four个顶点, 按逆时针方向添加顶点
+            //创建矩形的四个顶点, 按逆时针方向添加顶点
             OpenCvSharp.Point[] points = new OpenCvSharp.Point[4];
             points[0] = new OpenCvSharp.Point(rect.X, rect.Y);
             points[1] = new OpenCvSharp.Point(rect.X + rect.Width, rect.Y);
