@@ -411,7 +411,7 @@ public class Tag
         int borderWidth;
         Pen borderPen;
         SizeF textSize;
-        SizeF encodingSize;
+        SizeF codeSize;
 
         if (d.Erasure)
         {
@@ -476,33 +476,33 @@ public class Tag
         // 绘制编码
         if (!string.IsNullOrEmpty(Code))
         {
-            Font encodingFont = new(CodeFont.Name, (float)(CodeFont.Size * d.Scaling));
-            encodingSize = g.MeasureString(Code, encodingFont);
+            Font codeFont = new(CodeFont.Name, (float)(CodeFont.Size * d.Scaling));
+            codeSize = g.MeasureString(Code, codeFont);
             // 水平
             if (StringDirection == StringDirection.Horizontal)
             {
-                int textOffsetY = (int)(r.Y + Size.Height * d.Scaling / 2 -
-                                        (int)encodingSize.Height / 2);
-                if (Text != "") textOffsetY =
-                    (int)(r.Y + (Size.Height * d.Scaling - (int)textSize.Height) / 2d - (int)encodingSize.Height / 2);
+                int codeOffsetY = (int)(r.Y + Size.Height * d.Scaling / 2 -
+                                        (int)codeSize.Height / 2);
+                if (Text != "") codeOffsetY =
+                    (int)(r.Y + (Size.Height * d.Scaling - (int)textSize.Height) / 2d - (int)codeSize.Height / 2);
                 Point point = new(
-                    (int)(r.X + Size.Width * d.Scaling / 2 - (int)encodingSize.Width / 2),
-                    textOffsetY
+                    (int)(r.X + Size.Width * d.Scaling / 2 - (int)codeSize.Width / 2),
+                    codeOffsetY
                 );
-                g.DrawString(Code, encodingFont, new SolidBrush(CodeColor), point);
+                g.DrawString(Code, codeFont, new SolidBrush(CodeColor), point);
             }
             // 垂直
             else
             {
-                int textOffsetY = (int)(r.X + (Size.Width * d.Scaling - (int)encodingSize.Height) / 2d);
-                if (Text != "") textOffsetY =
-                    (int)(r.X + (int)textSize.Height + (Size.Width * d.Scaling - (int)encodingSize.Height -
+                int codeOffsetX = (int)(r.X + (Size.Width * d.Scaling - (int)codeSize.Height) / 2d);
+                if (Text != "") codeOffsetX =
+                    (int)(r.X + (int)textSize.Height + (Size.Width * d.Scaling - (int)codeSize.Height -
                                                         (int)textSize.Height) / 2d);
                 Point point = new(
-                    textOffsetY,
-                    (int)(r.Y + Size.Height * d.Scaling / 2 - (int)encodingSize.Width / 2)
+                    codeOffsetX,
+                    (int)(r.Y + Size.Height * d.Scaling / 2 - (int)codeSize.Width / 2)
                 );
-                g.DrawString(Code, encodingFont, new SolidBrush(CodeColor), point,
+                g.DrawString(Code, codeFont, new SolidBrush(CodeColor), point,
                     new StringFormat(StringFormatFlags.DirectionVertical));
             }
         }
