@@ -87,6 +87,8 @@ public class PagerTests
 
         var fallback = Items.ToPage(0, -1);
         Assert.Equal((1, 10, 4, 1), (fallback.PageNumber, fallback.PageSize, fallback.TotalCount, fallback.PageCount));
+        var none = Items.ToPage(null);
+        Assert.Equal((1, 10, 4), (none.PageNumber, none.PageSize, none.Count));
 
         var empty = Items.Where(e => e.Id > 9).ToPage(3, 5);
         Assert.Equal((0, 0, 0), (empty.TotalCount, empty.PageCount, empty.Count));

@@ -54,7 +54,7 @@ namespace Common.Service.Pager
         /// <returns></returns>
         public static IPage<T> ToPage<T>(this IQueryable<T> source, Page page)
         {
-            return source.GetPage(page).ToPage(page.Number, page.Size);
+            return source.GetPage(page).ToPage(page?.Number ?? 0, page?.Size ?? 0);
         }
 
         /// <summary>
@@ -66,7 +66,7 @@ namespace Common.Service.Pager
         /// <returns></returns>
         public static async Task<IPage<T>> ToPageAsync<T>(this IQueryable<T> source, Page page)
         {
-            return await source.GetPage(page).ToPageAsync(page.Number, page.Size);
+            return await source.GetPage(page).ToPageAsync(page?.Number ?? 0, page?.Size ?? 0);
         }
 
         /// <summary>
