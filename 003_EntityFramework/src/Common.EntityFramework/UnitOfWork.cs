@@ -108,7 +108,7 @@ public class UnitOfWork<TDbContext> :
     {
         if (DbContextTransaction is not null)
         {
-            await DbContextTransaction.RollbackAsync(default);
+            await DbContextTransaction.RollbackAsync(cancellationToken);
         }
     }
 }

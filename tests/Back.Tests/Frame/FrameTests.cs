@@ -153,7 +153,7 @@ public class FrameTests
     }
 
     [Fact]
-    public void UnitOfWork_RollbackLeavesNoRowAndCommitKeepsIt()
+    public async Task UnitOfWork_RollbackLeavesNoRowAndCommitKeepsIt()
     {
         using var provider = Reset();
         var unitOfWork = Get<IUnitOfWork<FrameContext>>(provider);
@@ -167,6 +167,10 @@ public class FrameTests
         unitOfWork.Set<RoleEntity>().Add(new RoleEntity { Id = "r2", Name = "Committed" });
         unitOfWork.Commit();
         Assert.True(Get<IRoleService>(provider).Any(e => e.Id == "r2"));
+
+        unitOfWork = Get<IUnitOfWork<FrameContext>>(provider);
+        unitOfWork.Begin();
+        await Assert.ThrowsAnyAsync<OperationCanceledException>(() => unitOfWork.RollbackAsync(new CancellationToken(true)));
     }
 
     [Fact]
