@@ -28,6 +28,9 @@ public class LegacyNetTests
         server.Accepted += (s, c) => c.Received += (cc, data) => received.TrySetResult(data);
         server.StartAndAccept();
         await started.Task.WaitAsync(Wait);
+        var busy = new TcpServer { LocalIP = endPoint };
+        Assert.Throws<SocketException>(() => busy.Start());
+        Assert.Throws<ObjectDisposedException>(() => busy.Server.Available);
 
         var client = new TcpClient { RemoteIP = endPoint };
         var disconnected = Signal<bool>();
@@ -75,6 +78,7 @@ public class LegacyNetTests
     {
         var refused = new TcpClient { RemoteIP = FreeEndPoint() };
         Assert.Throws<SocketException>(() => refused.Connect());
+        Assert.Throws<ObjectDisposedException>(() => refused.Client.Available);
         Assert.False(refused.IsConnected);
         Assert.Null(new TcpClient().Receive(16));
 
@@ -181,6 +185,10 @@ public class LegacyNetTests
         int echoDisconnects = 0;
         echo.Disconnected += u => Interlocked.Increment(ref echoDisconnects);
         echo.ConnectAndReceive();
+        var busy = new UdpClient { LocalIP = endPoint };
+        Assert.Throws<SocketException>(() => busy.Connect());
+        Assert.Throws<ObjectDisposedException>(() => busy.Client.Available);
+        new UdpClient { LocalIP = new IPEndPoint(IPAddress.Loopback, 0) }.Send(Array.Empty<byte>(), endPoint);
 
         var client = new UdpClient { LocalIP = new IPEndPoint(IPAddress.Loopback, 0) };
         var events = new List<string>();

@@ -88,7 +88,11 @@ namespace Common.Net.Legacy.Com
 
         public void Disconnect()
         {
-            if (!IsConnected) return;
+            if (!IsConnected)
+            {
+                Client.SafeClose();
+                return;
+            }
 
             // 断开清理对象
             Client.SafeClose();

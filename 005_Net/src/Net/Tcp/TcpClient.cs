@@ -58,7 +58,15 @@ namespace Common.Net.Legacy.Tcp
             Client = new Socket(RemoteIP.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
             Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.SendTimeout, SendTimeout);
             Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReceiveTimeout, ReceiveTimeout);
-            Client.Connect(RemoteIP);
+            try
+            {
+                Client.Connect(RemoteIP);
+            }
+            catch
+            {
+                Client.SafeClose();
+                throw;
+            }
 
             Connected?.Invoke(this);
         }

@@ -55,8 +55,16 @@ namespace Common.Net.Legacy.Tcp
             Server = new Socket(LocalIP.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
             Server.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.SendTimeout, SendTimeout);
             Server.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReceiveTimeout, ReceiveTimeout);
-            Server.Bind(LocalIP);
-            Server.Listen(Blacklog);
+            try
+            {
+                Server.Bind(LocalIP);
+                Server.Listen(Blacklog);
+            }
+            catch
+            {
+                Server.SafeClose();
+                throw;
+            }
 
             IsStarted = true;
 
@@ -77,7 +85,7 @@ namespace Common.Net.Legacy.Tcp
             IsStarted = false;
 
             // 断开所有客户
-            Clients.ForEach(e => e.Disconnect());
+            lock (Clients) Clients.ForEach(e => e.Disconnect());
 
             // 停止用户监听
             Server.SafeClose();
@@ -114,8 +122,11 @@ namespace Common.Net.Legacy.Tcp
                 {
                     Client = tcpSocket
                 };
-                Clients.RemoveAll(e => !e.IsConnected);
-                Clients.Add(client);
+                lock (Clients)
+                {
+                    Clients.RemoveAll(e => !e.IsConnected);
+                    Clients.Add(client);
+                }
 
                 // 通知侦听
                 Accepted?.Invoke(this, client);

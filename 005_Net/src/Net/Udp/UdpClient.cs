@@ -57,7 +57,15 @@ namespace Common.Net.Legacy.Udp
                 SendTimeout = SendTimeout,
                 ReceiveTimeout = ReceiveTimeout
             };
-            Client.Bind(LocalIP);
+            try
+            {
+                Client.Bind(LocalIP);
+            }
+            catch
+            {
+                Client.SafeClose();
+                throw;
+            }
 
             IsConnected = true;
             Connected?.Invoke(this);
@@ -145,7 +153,7 @@ namespace Common.Net.Legacy.Udp
                 data = ms.ToArray();
                 Received?.Invoke(this,iep, data);
 
-                if(data.Length==0)
+                if(!IsConnected)
                 {
                     Disconnect();
                     return;
@@ -218,6 +226,7 @@ namespace Common.Net.Legacy.Udp
             if (!result) return null;
 
             // 接收缓存
+            byte[] receiveBuffer = new byte[_receiveBuffer.Length];
             using var ms = new MemoryStream();
 
             // 固定写法,必须把端口开在0.0.0.0
@@ -234,9 +243,9 @@ namespace Common.Net.Legacy.Udp
                         return null;
                     }
 
-                    int readLength = Client.ReceiveFrom(_receiveBuffer, SocketFlags.None, ref remoteIP);
+                    int readLength = Client.ReceiveFrom(receiveBuffer, SocketFlags.None, ref remoteIP);
                     remoteIp = remoteIP;
-                    ms.Write(_receiveBuffer, 0, readLength);
+                    ms.Write(receiveBuffer, 0, readLength);
                     break;
                 }
             }
