@@ -37,6 +37,9 @@ public class CommonNetTests
         server.Accepted += (s, c) => c.Received += (cc, data) => received.TrySetResult(data);
         server.StartAndAccept();
         await started.Task.WaitAsync(Wait);
+        var busy = new TcpServer { LocalIP = endPoint };
+        Assert.Throws<SocketException>(() => busy.Start());
+        Assert.Throws<ObjectDisposedException>(() => busy.Server.Available);
 
         var client = new TcpClient { RemoteIP = endPoint };
         var disconnected = Signal<bool>();
@@ -113,6 +116,7 @@ public class CommonNetTests
         var nobody = FreeEndPoint();
         var refused = new TcpClient { RemoteIP = nobody };
         Assert.Throws<SocketException>(() => refused.Connect());
+        Assert.Throws<ObjectDisposedException>(() => refused.Client.Available);
         Assert.False(refused.IsConnected);
         var refusedAsync = new TcpClient { RemoteIP = nobody, ConnectTimeout = 2000 };
         await refusedAsync.ConnectAsync();
@@ -244,6 +248,10 @@ public class CommonNetTests
         int echoDisconnects = 0;
         echo.Disconnected += u => Interlocked.Increment(ref echoDisconnects);
         echo.ConnectAndReceive();
+        var busy = new UdpClient { LocalIP = endPoint };
+        Assert.Throws<SocketException>(() => busy.Connect());
+        Assert.Throws<ObjectDisposedException>(() => busy.Client.Available);
+        new UdpClient { LocalIP = new IPEndPoint(IPAddress.Loopback, 0) }.Send(Array.Empty<byte>(), endPoint);
 
         var client = new UdpClient { LocalIP = new IPEndPoint(IPAddress.Loopback, 0) };
         var events = new List<string>();
@@ -268,8 +276,9 @@ public class CommonNetTests
 
         var listener = new UdpClient { LocalIP = FreeEndPoint() };
         var heard = Signal<byte[]>();
-        listener.Received += (u, remote, data) => heard.TrySetResult(data);
+        listener.Received += (u, remote, data) => { if (data.Length > 0) heard.TrySetResult(data); };
         await listener.ConnectAndReceiveAsync();
+        new UdpClient { LocalIP = new IPEndPoint(IPAddress.Loopback, 0) }.Send(Array.Empty<byte>(), listener.LocalIP);
         new UdpClient { LocalIP = new IPEndPoint(IPAddress.Loopback, 0) }.Send(Bytes("hi"), listener.LocalIP);
         Assert.Equal("hi", Text(await heard.Task.WaitAsync(Wait)));
         int listenerDisconnects = 0;

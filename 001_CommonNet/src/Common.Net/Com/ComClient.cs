@@ -57,7 +57,11 @@ public class ComClient : IDisposable
 
     public void Close()
     {
-        if (!IsOpen) return;
+        if (!IsOpen)
+        {
+            Client.SafeClose();
+            return;
+        }
         Client.SafeClose();
         Closed?.Invoke(this);
     }

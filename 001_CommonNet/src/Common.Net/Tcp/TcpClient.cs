@@ -35,7 +35,15 @@ public class TcpClient : IDisposable
         bool success = result.AsyncWaitHandle.WaitOne(ConnectTimeout, true);
         if (success)
         {
-            Client.EndConnect(result);
+            try
+            {
+                Client.EndConnect(result);
+            }
+            catch
+            {
+                Client.SafeClose();
+                throw;
+            }
             if (IsConnected) Connected?.Invoke(this);
             return;
         }

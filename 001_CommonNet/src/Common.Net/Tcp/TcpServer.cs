@@ -29,8 +29,16 @@ public class TcpServer : IDisposable
         Server = new(LocalIP.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
         Server.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.SendTimeout, SendTimeout);
         Server.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReceiveTimeout, ReceiveTimeout);
-        Server.Bind(LocalIP);
-        Server.Listen(Blacklog);
+        try
+        {
+            Server.Bind(LocalIP);
+            Server.Listen(Blacklog);
+        }
+        catch
+        {
+            Server.SafeClose();
+            throw;
+        }
         IsStarted = true;
         if (IsStarted) Started?.Invoke(this);
     }
@@ -56,7 +64,7 @@ public class TcpServer : IDisposable
     {
         if (!IsStarted) return;
         IsStarted = false;
-        Clients.ForEach(e => e.Disconnect());
+        lock (Clients) Clients.ForEach(e => e.Disconnect());
         Server.SafeClose();
         Stopped?.Invoke(this);
     }
@@ -83,8 +91,11 @@ public class TcpServer : IDisposable
                 break;
             }
             TcpClient client = new() { Client = socket };
-            Clients.RemoveAll(e => !e.IsConnected);
-            Clients.Add(client);
+            lock (Clients)
+            {
+                Clients.RemoveAll(e => !e.IsConnected);
+                Clients.Add(client);
+            }
             Accepted?.Invoke(this, client);
             client.Connected?.Invoke(client);
             new Thread(client.Receive).Start();
@@ -112,8 +123,11 @@ public class TcpServer : IDisposable
                 break;
             }
             TcpClient client = new() { Client = socket };
-            Clients.RemoveAll(e => !e.IsConnected);
-            Clients.Add(client);
+            lock (Clients)
+            {
+                Clients.RemoveAll(e => !e.IsConnected);
+                Clients.Add(client);
+            }
             Accepted?.Invoke(this, client);
             client.Connected?.Invoke(client);
             client.ReceiveAsync();

@@ -29,7 +29,15 @@ public class UdpClient : IDisposable
         Client = new(LocalIP.AddressFamily, SocketType.Dgram, ProtocolType.Udp);
         Client.SendTimeout = SendTimeout;
         Client.ReceiveTimeout = ReceiveTimeout;
-        Client.Bind(LocalIP);
+        try
+        {
+            Client.Bind(LocalIP);
+        }
+        catch
+        {
+            Client.SafeClose();
+            throw;
+        }
         IsConnected = true;
         if (IsConnected) Connected?.Invoke(this);
     }
@@ -114,7 +122,7 @@ public class UdpClient : IDisposable
             }
             var result = memoryStream.ToArray();
             Received?.Invoke(this, remoteIp, result);
-            if (result.Length == 0)
+            if (!IsConnected)
             {
                 Disconnect();
                 break;
@@ -151,7 +159,7 @@ public class UdpClient : IDisposable
             }
             var result = memoryStream.ToArray();
             Received?.Invoke(this, remoteIp, result);
-            if (result.Length == 0)
+            if (!IsConnected)
             {
                 await DisconnectAsync();
                 break;
@@ -234,6 +242,7 @@ public class UdpClient : IDisposable
     {
         var sendResult = Send(data, remoteIp);
         if (!sendResult) return null;
+        var receiveBuffer = new byte[_receiveBuffer.Length];
         using MemoryStream memoryStream = new();
         EndPoint localIp = LocalIP;
         try
@@ -245,9 +254,9 @@ public class UdpClient : IDisposable
                     Disconnect();
                     return null;
                 }
-                int receivedLength = Client.ReceiveFrom(_receiveBuffer, ref localIp);
+                int receivedLength = Client.ReceiveFrom(receiveBuffer, ref localIp);
                 remoteIp = localIp;
-                memoryStream.Write(_receiveBuffer, 0, receivedLength);
+                memoryStream.Write(receiveBuffer, 0, receivedLength);
                 break;
             }
         }
@@ -269,6 +278,7 @@ public class UdpClient : IDisposable
     {
         var sendResult = Send(data, remoteIp);
         if (!sendResult) return null;
+        var receiveBuffer = new byte[_receiveBuffer.Length];
         using MemoryStream memoryStream = new();
         EndPoint localIp = LocalIP;
         try
@@ -280,9 +290,9 @@ public class UdpClient : IDisposable
                     await DisconnectAsync();
                     return null;
                 }
-                var receivedResult = await Client.ReceiveFromAsync(_receiveBuffer, SocketFlags.None, localIp);
+                var receivedResult = await Client.ReceiveFromAsync(receiveBuffer, SocketFlags.None, localIp);
                 remoteIp = receivedResult.RemoteEndPoint;
-                await memoryStream.WriteAsync(_receiveBuffer, 0, receivedResult.ReceivedBytes);
+                await memoryStream.WriteAsync(receiveBuffer, 0, receivedResult.ReceivedBytes);
                 break;
             }
         }
