@@ -67,7 +67,7 @@ public static class ServiceExtension
 
     public static IServiceCollection ResetFrameData(this IServiceCollection services)
     {
-        var provider = services.BuildServiceProvider();
+        using var provider = services.BuildServiceProvider();
         var context = provider.GetRequiredService<FrameContext>();
         var mapper = provider.GetRequiredService<IMapper>();
 
