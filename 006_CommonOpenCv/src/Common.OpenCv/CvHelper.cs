@@ -127,7 +127,7 @@ namespace Common.OpenCv
             string info = string.Empty;
 
             // 初始化QR码检测器
-            QRCodeDetector qrDecoder = new();
+            using QRCodeDetector qrDecoder = new();
 
             string decodedText = string.Empty;
             Point2f[] points;
@@ -232,11 +232,11 @@ namespace Common.OpenCv
             using Mat blurred = new();
             Cv2.MedianBlur(thresh, blurred, 5);
 
-            var kernelOpen = Cv2.GetStructuringElement(MorphShapes.Rect, new Size(3, 3));//创建用来改变物体形态的结构元素
+            using var kernelOpen = Cv2.GetStructuringElement(MorphShapes.Rect, new Size(3, 3));//创建用来改变物体形态的结构元素
             using Mat erode = new();
             Cv2.Erode(blurred, erode, kernelOpen);//去除噪点
 
-            var kernelClose = Cv2.GetStructuringElement(MorphShapes.Rect, new Size(50, 50));//创建用来改变物体形态的结构元素
+            using var kernelClose = Cv2.GetStructuringElement(MorphShapes.Rect, new Size(50, 50));//创建用来改变物体形态的结构元素
             using Mat dilate = new();
             Cv2.Dilate(erode, dilate, kernelClose);
 
@@ -263,6 +263,7 @@ namespace Common.OpenCv
 
                     people++;
                 }
+                contours[i].Dispose();
             }
 
             return (frame3, people);
@@ -341,7 +342,7 @@ namespace Common.OpenCv
         public static Mat MergeRoi(Mat frame1, List<Roi> rois)
         {
             Mat frame2 = frame1.Clone();
-            Mat black = new(frame2.Size(), frame2.Type(), Scalar.All(0));
+            using Mat black = new(frame2.Size(), frame2.Type(), Scalar.All(0));
 
             var list = rois.Where(e => e.IsSelect).ToList();
             if (list.Count > 0)
