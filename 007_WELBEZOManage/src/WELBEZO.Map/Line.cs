@@ -221,22 +221,25 @@ namespace WELBEZO.Map
                 float sweepAngle = (float)(side * 2 * Math.Asin(Math.Min(1, chord / 2 / radius)) * 180 / Math.PI);
                 path.AddArc((float)(cx - radius), (float)(cy - radius), (float)(radius * 2), (float)(radius * 2), startAngle, sweepAngle);
             }
+            this.ScalePath?.Dispose();
             this.ScalePath = path;
             int borderWidth = (int)Math.Ceiling(this.BorderWidth * d.Scaling);
             int pathWidth = (int)Math.Max(1, Math.Ceiling(PathWidth * d.Scaling));
-            if (borderWidth > 0) { g.DrawPath(new Pen(this.BorderColor, pathWidth + borderWidth * 2), path); }
-            g.DrawPath(new Pen(this.Visible ? this.BackColor : Color.Silver, pathWidth), path);
+            if (borderWidth > 0) { using Pen borderPen = new Pen(this.BorderColor, pathWidth + borderWidth * 2); g.DrawPath(borderPen, path); }
+            using Pen pathPen = new Pen(this.Visible ? this.BackColor : Color.Silver, pathWidth);
+            g.DrawPath(pathPen, path);
             //单向箭头
             if (this.Single)
             {
-                GraphicsPath flat = (GraphicsPath)path.Clone();
+                using GraphicsPath flat = (GraphicsPath)path.Clone();
                 flat.Flatten();
                 PointF[] points = flat.PathPoints;
                 PointF a = points[points.Length / 2 - 1], b = points[points.Length / 2];
                 double length = Calc.PointToDistance(a.X, a.Y, b.X, b.Y);
                 float ux = (float)((b.X - a.X) / length), uy = (float)((b.Y - a.Y) / length);
                 float mx = (a.X + b.X) / 2, my = (a.Y + b.Y) / 2, size = pathWidth + borderWidth * 2 + 4;
-                g.FillPolygon(new SolidBrush(this.BorderColor), new PointF[]
+                using SolidBrush arrowBrush = new SolidBrush(this.BorderColor);
+                g.FillPolygon(arrowBrush, new PointF[]
                 {
                     new PointF(mx + ux * size, my + uy * size),
                     new PointF(mx - ux * size - uy * size * 0.6f, my - uy * size + ux * size * 0.6f),
@@ -246,12 +249,12 @@ namespace WELBEZO.Map
             //选中
             if (this.IsSelect)
             {
-                Pen pen = new Pen(Color.Blue, (int)Math.Ceiling(1 * d.Scaling)) { DashPattern = new float[] { 2, 2 } };
+                using Pen pen = new Pen(Color.Blue, (int)Math.Ceiling(1 * d.Scaling)) { DashPattern = new float[] { 2, 2 } };
                 g.DrawPath(pen, path);
                 int width = (int)Math.Max(6, Math.Ceiling(6 * d.Scaling)), half = width / 2;
                 foreach (Point p in new[] { s, e })
                 {
-                    g.FillRectangle(new SolidBrush(Color.Black), new Rectangle(p.X - half, p.Y - half, width, width));
+                    g.FillRectangle(Brushes.Black, new Rectangle(p.X - half, p.Y - half, width, width));
                 }
             }
         }

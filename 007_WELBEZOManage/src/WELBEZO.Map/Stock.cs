@@ -523,7 +523,7 @@ namespace WELBEZO.Map
                 if (this.ScalePoint.X < -d.ShowSize.Width * 3 || this.ScalePoint.Y < -d.ShowSize.Height * 3 || this.ScalePoint.X > d.ShowSize.Width * 3 || this.ScalePoint.Y > d.ShowSize.Height * 3) { return; }
                 int borderWidth = (int)Math.Ceiling(this.BorderWidth * d.Scaling);
                 var backColor = Color.White;
-                Pen pen = new Pen(borderWidth > 0 ? this.BorderColor : Color.Transparent, borderWidth);
+                using Pen pen = new Pen(borderWidth > 0 ? this.BorderColor : Color.Transparent, borderWidth);
                 if (this.StockState == StockState.Nothing)
                 {
                     backColor = Color.FromArgb(255, 255, 255);
@@ -536,14 +536,15 @@ namespace WELBEZO.Map
                 {
                     backColor = Color.FromArgb(128, 255, 128);
                 }
+                using SolidBrush backBrush = new SolidBrush(this.Visible ? backColor : Color.Silver);
                 if (this.ShapeType == ShapeType.Circle)
                 {
-                    g.FillEllipse(new SolidBrush(this.Visible ? backColor : Color.Silver), r);
+                    g.FillEllipse(backBrush, r);
                     if (borderWidth > 0) { g.DrawEllipse(pen, r); }
                 }
                 else if (this.ShapeType == ShapeType.Rectangle)
                 {
-                    g.FillRectangle(new SolidBrush(this.Visible ? backColor : Color.Silver), r);
+                    g.FillRectangle(backBrush, r);
                     if (borderWidth > 0) { g.DrawRectangle(pen, r); }
                 }
                 //划线
@@ -557,20 +558,22 @@ namespace WELBEZO.Map
                 SizeF ts = new SizeF();
                 if (!string.IsNullOrEmpty(this.Text))
                 {
-                    Font textFont = new Font(this.TextFont.Name, (float)(this.TextFont.Size * d.Scaling));
+                    using Font textFont = new Font(this.TextFont.Name, (float)(this.TextFont.Size * d.Scaling));
+                    using SolidBrush textBrush = new SolidBrush(this.TextColor);
                     ts = g.MeasureString(this.Text, textFont);
                     Point status = new Point((int)(r.X + this.Size.Width * d.Scaling / 2 - (int)ts.Width / 2), (int)(r.Y + this.Size.Height * d.Scaling - (int)ts.Height));
-                    g.DrawString(this.Text, textFont, new SolidBrush(this.TextColor), status);
+                    g.DrawString(this.Text, textFont, textBrush, status);
                 }
                 //指示的地面编号
                 if (!string.IsNullOrEmpty(this.Code))
                 {
-                    Font codeFont = new Font(this.CodeFont.Name, (float)(this.CodeFont.Size * d.Scaling));
+                    using Font codeFont = new Font(this.CodeFont.Name, (float)(this.CodeFont.Size * d.Scaling));
+                    using SolidBrush codeBrush = new SolidBrush(this.CodeColor);
                     SizeF cs = g.MeasureString(this.Code, codeFont);
                     int y = (int)(r.Y + this.Size.Height * d.Scaling / 2 - (int)cs.Height / 2);
                     if (this.Text != "") { y = (int)(r.Y + (this.Size.Height * d.Scaling - (int)ts.Height) / 2 - (int)cs.Height / 2); }
                     Point point = new Point((int)(r.X + this.Size.Width * d.Scaling / 2 - (int)cs.Width / 2), y);
-                    g.DrawString(this.Code, codeFont, new SolidBrush(this.CodeColor), point);
+                    g.DrawString(this.Code, codeFont, codeBrush, point);
                 }
                 //边框
                 this.PaintBorder(g, r, d);
@@ -586,7 +589,7 @@ namespace WELBEZO.Map
         {
             if (this.IsSelect)
             {
-                SolidBrush brush = new SolidBrush(this.Focus ? Color.White : Color.Black);
+                using SolidBrush brush = new SolidBrush(this.Focus ? Color.White : Color.Black);
                 int width = (int)Math.Max(6, Math.Ceiling(6 * d.Scaling));
                 int half = width / 2;
                 Rectangle nr = r;
@@ -596,11 +599,11 @@ namespace WELBEZO.Map
                     nr.Y -= half;
                     nr.Width += width;
                     nr.Height += width;
-                    g.FillRectangle(new SolidBrush(Color.Transparent), nr);
+                    g.FillRectangle(Brushes.Transparent, nr);
                     return;
                 }
-                Pen pen = new Pen(Color.Black);
-                Pen pen1 = new Pen(Color.Blue, (int)Math.Ceiling(1 * d.Scaling))
+                using Pen pen = new Pen(Color.Black);
+                using Pen pen1 = new Pen(Color.Blue, (int)Math.Ceiling(1 * d.Scaling))
                 {
                     DashPattern = new float[] { 2, 2 }
                 };

@@ -433,23 +433,26 @@ public class Tag
         borderPen.DashPattern = new float[] { 4, 4 };
 
         // 绘制形状
+        using SolidBrush backBrush = new(Visible ? BackColor : Color.Silver);
         if (ShapeType == ShapeType.Circle)
         {
-            g.FillEllipse(new SolidBrush(Visible ? BackColor : Color.Silver), r);
+            g.FillEllipse(backBrush, r);
             g.DrawEllipse(borderPen, r);
         }
         else if (ShapeType == ShapeType.Rectangle)
         {
-            g.FillRectangle(new SolidBrush(Visible ? BackColor : Color.Silver), r);
+            g.FillRectangle(backBrush, r);
             g.DrawRectangle(borderPen, r);
         }
+        borderPen.Dispose();
 
         textSize = new SizeF();
 
         // 绘制文字
         if (!string.IsNullOrEmpty(Text))
         {
-            Font textFont = new(TextFont.Name, (float)(TextFont.Size * d.Scaling));
+            using Font textFont = new(TextFont.Name, (float)(TextFont.Size * d.Scaling));
+            using SolidBrush textBrush = new(TextColor);
             textSize = g.MeasureString(Text, textFont);
 
             // 水平
@@ -459,7 +462,7 @@ public class Tag
                     (int)(r.X + Size.Width * d.Scaling / 2 - (int)textSize.Width / 2),
                     (int)(r.Y + Size.Height * d.Scaling - (int)textSize.Height)
                 );
-                g.DrawString(Text, textFont, new SolidBrush(TextColor), point);
+                g.DrawString(Text, textFont, textBrush, point);
             }
             // 垂直
             else
@@ -468,15 +471,16 @@ public class Tag
                     r.X,
                     (int)(r.Y + Size.Height * d.Scaling / 2 - (int)textSize.Width / 2)
                 );
-                g.DrawString(Text, textFont, new SolidBrush(TextColor), point,
-                    new StringFormat(StringFormatFlags.DirectionVertical));
+                using StringFormat format = new(StringFormatFlags.DirectionVertical);
+                g.DrawString(Text, textFont, textBrush, point, format);
             }
         }
 
         // 绘制编码
         if (!string.IsNullOrEmpty(Code))
         {
-            Font codeFont = new(CodeFont.Name, (float)(CodeFont.Size * d.Scaling));
+            using Font codeFont = new(CodeFont.Name, (float)(CodeFont.Size * d.Scaling));
+            using SolidBrush codeBrush = new(CodeColor);
             codeSize = g.MeasureString(Code, codeFont);
             // 水平
             if (StringDirection == StringDirection.Horizontal)
@@ -489,7 +493,7 @@ public class Tag
                     (int)(r.X + Size.Width * d.Scaling / 2 - (int)codeSize.Width / 2),
                     codeOffsetY
                 );
-                g.DrawString(Code, codeFont, new SolidBrush(CodeColor), point);
+                g.DrawString(Code, codeFont, codeBrush, point);
             }
             // 垂直
             else
@@ -502,8 +506,8 @@ public class Tag
                     codeOffsetX,
                     (int)(r.Y + Size.Height * d.Scaling / 2 - (int)codeSize.Width / 2)
                 );
-                g.DrawString(Code, codeFont, new SolidBrush(CodeColor), point,
-                    new StringFormat(StringFormatFlags.DirectionVertical));
+                using StringFormat format = new(StringFormatFlags.DirectionVertical);
+                g.DrawString(Code, codeFont, codeBrush, point, format);
             }
         }
 
@@ -519,7 +523,7 @@ public class Tag
     {
         if (IsSelect)
         {
-            SolidBrush focusBrush = new(Focus ? Color.White : Color.Black);
+            using SolidBrush focusBrush = new(Focus ? Color.White : Color.Black);
             int cursorSize = (int)Math.Max(6, Math.Ceiling(6 * drawMapData.Scaling));
             int cursorHalf = cursorSize / 2;
             Rectangle renderRectangle = r; // 渲染矩形
@@ -530,12 +534,12 @@ public class Tag
                 renderRectangle.Y -= cursorHalf;
                 renderRectangle.Width += cursorSize;
                 renderRectangle.Height += cursorSize;
-                g.FillRectangle(new SolidBrush(Color.Transparent), renderRectangle);
+                g.FillRectangle(Brushes.Transparent, renderRectangle);
             }
             else
             {
-                Pen blackPen = new(Color.Black);
-                Pen bluePen = new(Color.Blue, (int)Math.Ceiling(1 * drawMapData.Scaling));
+                using Pen blackPen = new(Color.Black);
+                using Pen bluePen = new(Color.Blue, (int)Math.Ceiling(1 * drawMapData.Scaling));
                 bluePen.DashPattern = new float[] { 2, 2 };
 
                 g.DrawRectangle(bluePen, renderRectangle);

@@ -131,7 +131,8 @@ namespace WELBEZO.Map.Controls
                 EditorMode = this.EditorMode
             };
             Rectangle map = new Rectangle((int)(-d.CurrentPoint.X * d.Scaling) + d.ShowSize.Width, (int)(-d.CurrentPoint.Y * d.Scaling) + d.ShowSize.Height, (int)(this.MapSize.Width * d.Scaling), (int)(this.MapSize.Height * d.Scaling));
-            e.Graphics.FillRectangle(new SolidBrush(this.MapBackColor), map);
+            using SolidBrush mapBrush = new SolidBrush(this.MapBackColor);
+            e.Graphics.FillRectangle(mapBrush, map);
             this.Lines.ForEach(l => l.Refresh(e.Graphics, d));
             this.Stocks.ForEach(s => s.Refresh(e.Graphics, d));
             this.Tags.ForEach(t => t.Refresh(e.Graphics, d));
@@ -146,8 +147,12 @@ namespace WELBEZO.Map.Controls
             Node node = this.Nodes.LastOrDefault(n => (this.EditorMode || n.Visible) && n.ScaleRectangle.Contains(p));
             WELBEZO.Map.Tag tag = node == null ? this.Tags.LastOrDefault(t => (this.EditorMode || t.Visible) && t.ScaleRectangle.Contains(p)) : null;
             Stock stock = node == null && tag == null ? this.Stocks.LastOrDefault(s => (this.EditorMode || s.Visible) && s.ScaleRectangle.Contains(p)) : null;
-            Line line = node == null && tag == null && stock == null ? this.Lines.LastOrDefault(l => (this.EditorMode || l.Visible) && l.ScalePath != null
-                && l.ScalePath.IsOutlineVisible(p, new Pen(Color.Black, (float)((Line.PathWidth + l.BorderWidth * 2) * this.Scaling + 4)))) : null;
+            Line line = node == null && tag == null && stock == null ? this.Lines.LastOrDefault(l =>
+            {
+                if (!(this.EditorMode || l.Visible) || l.ScalePath == null) { return false; }
+                using Pen pen = new Pen(Color.Black, (float)((Line.PathWidth + l.BorderWidth * 2) * this.Scaling + 4));
+                return l.ScalePath.IsOutlineVisible(p, pen);
+            }) : null;
             this.Nodes.ForEach(n => n.IsSelect = n == node);
             this.Tags.ForEach(t => t.IsSelect = t == tag);
             this.Stocks.ForEach(s => s.IsSelect = s == stock);
